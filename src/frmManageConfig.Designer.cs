@@ -842,7 +842,7 @@ namespace MISAREN.DCOM
         private bool isDirty;
         private MISAREN.DCOM.Configuration.ConfigInfoXML config = MISAREN.DCOM.Configuration.ConfigInfoXML.GetInstance();
 
-        private System.Windows.Forms.FolderBrowserDialog selectFolder = new FolderBrowserDialog();
+        private System.Windows.Forms.FolderBrowserDialog selectFolder = new System.Windows.Forms.FolderBrowserDialog();
         private System.Collections.Generic.List<string> ipAddress = new System.Collections.Generic.List<string>();
         private bool isLogXMLData = true;
 

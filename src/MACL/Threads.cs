@@ -1,0 +1,112 @@
+using System;
+using System.Xml;
+using MISAREN.Log;
+using MISAREN.DCOM.Business.XMLMessageHandling;
+using MISAREN.DCOM.Common;
+using MISAREN.DCOM.WanM;
+
+namespace MISAREN.DCOM.MACL
+{
+    /// <summary>
+    /// 接收线程：读取主站的每个报文，交给对应的模块处理
+    /// </summary>
+    public static class RecvMsgThread
+    {
+        private static readonly WorkerThread worker = new WorkerThread("接收线程", false);
+        public static event RealPublicMessageDgt RealPublicMessageEvent;
+
+        public static string RunningPosition { get { return worker.RunningPosition; } }
+        public static string GetThreadState() { return worker.GetThreadState(); }
+        public static void StopThread() { worker.Stop(); }
+
+        public static void StartThread()
+        {
+            worker.Start(receiveOne, publish);
+        }
+
+        private static void publish(LogLevel _level, string _msg)
+        {
+            RealPublicMessageDgt handler = RealPublicMessageEvent;
+            if (handler != null) handler(_level, _msg);
+        }
+
+        private static bool receiveOne()
+        {
+            worker.RunningPosition = "等待主站报文";
+            string message = WanMCommProxy.GetInstance().Receive();
+            if (message == null)
+            {
+                worker.Stop();
+                if (GlobalBuffer.GetInstance().HasRequireLogin)
+                {
+                    IscpLogin.GetInstance().OnLinkBroken();
+                }
+                return false;
+            }
+            publish(LogLevel.Debug, "收到:" + message);
+            try
+            {
+                XmlElement element = IscpMessage.Parse(message);
+                worker.RunningPosition = "处理" + element.Name;
+                switch (element.Name)
+                {
+                    case "SystemUpdate":
+                        IscpLogin.GetInstance().UiInterface.OnSystemUpdate(element.GetAttribute("Main"), element.GetAttribute("Update"));
+                        break;
+                    default:
+                        publish(LogLevel.Warning, "未处理的报文:" + element.Name);
+                        break;
+                }
+            }
+            catch (Exception ex)
+            {
+                publish(LogLevel.Error, "处理报文失败，原因:" + ex.Message);
+            }
+            return false;
+        }
+    }
+
+    /// <summary>
+    /// 发送指令线程：把各分组的新指令发往主站
+    /// </summary>
+    public static class SendInstDataThread
+    {
+        private static readonly WorkerThread worker = new WorkerThread("发送指令线程", true);
+        public static event RealPublicMessageDgt RealPublicMessageEvent;
+
+        public static string RunningPosition { get { return worker.RunningPosition; } }
+        public static string GetThreadState() { return worker.GetThreadState(); }
+        public static void StopThread() { worker.Stop(); }
+
+        public static void StartThread()
+        {
+            worker.Start(delegate { return true; }, delegate (LogLevel _level, string _msg)
+            {
+                RealPublicMessageDgt handler = RealPublicMessageEvent;
+                if (handler != null) handler(_level, _msg);
+            });
+        }
+    }
+
+    /// <summary>
+    /// 发送文件数据线程：请求下载文件的数据，发送上传文件的数据
+    /// </summary>
+    public static class SendFileDataThread
+    {
+        private static readonly WorkerThread worker = new WorkerThread("发送文件数据线程", true);
+        public static event RealPublicMessageDgt RealPublicMessageEvent;
+
+        public static string RunningPosition { get { return worker.RunningPosition; } }
+        public static string GetThreadState() { return worker.GetThreadState(); }
+        public static void StopThread() { worker.Stop(); }
+
+        public static void StartThread()
+        {
+            worker.Start(delegate { return true; }, delegate (LogLevel _level, string _msg)
+            {
+                RealPublicMessageDgt handler = RealPublicMessageEvent;
+                if (handler != null) handler(_level, _msg);
+            });
+        }
+    }
+}

@@ -1,0 +1,120 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using MISAREN.Log;
+using MISAREN.DCOM.Common;
+using MISAREN.DCOM.Configuration;
+using MISAREN.DCOM.ControlerInterface;
+using MISAREN.DCOM.Entity;
+using MISAREN.DCOM.FileTranTask;
+using MISAREN.DCOM.MACL;
+
+namespace MISAREN.DCOM.ISTUserManagement
+{
+    /// <summary>
+    /// 终端的权限和配置
+    /// </summary>
+    public static class ISTUserCfg
+    {
+        public static CTLInterface CtlInterface;
+
+        public static void UpdateAuthList()
+        {
+        }
+
+        public static void UpdateConfigFile()
+        {
+        }
+
+        public static void UpdateISTEkeyCfg(bool _useEKey)
+        {
+        }
+    }
+}
+
+namespace MISAREN.DCOM.XMLStreamUI
+{
+    /// <summary>
+    /// XML流服务：本地XML用户经它与ISCP主站交换XML报文
+    /// </summary>
+    public class XMLStreamServer
+    {
+        private static XMLStreamServer instance;
+
+        /// <summary>
+        /// 已登录XML用户的会话计数，按用户名索引
+        /// </summary>
+        public Dictionary<string, EtyUserSessionData> UserSessDataSet { get; private set; }
+
+        private XMLStreamServer()
+        {
+            UserSessDataSet = new Dictionary<string, EtyUserSessionData>();
+        }
+
+        public static XMLStreamServer GetInstance()
+        {
+            if (instance == null)
+            {
+                instance = new XMLStreamServer();
+            }
+            return instance;
+        }
+
+        public void Start()
+        {
+        }
+
+        public void Quit()
+        {
+        }
+
+        public void KickOutAllUser()
+        {
+        }
+    }
+}
+
+namespace MISAREN.DCOM.Monitor
+{
+    /// <summary>
+    /// 监控服务：对每个连接回答一行网关状态(链路和各线程的状态、位置)后关闭
+    /// </summary>
+    public class MonitorServer
+    {
+        private static MonitorServer instance;
+        private TcpListener listener;
+
+        public static MonitorServer GetInstance()
+        {
+            if (instance == null)
+            {
+                instance = new MonitorServer();
+            }
+            return instance;
+        }
+
+        public void Start()
+        {
+        }
+
+        public void Quit()
+        {
+        }
+    }
+}
+
+namespace MISAREN.DCOM.Remoting
+{
+    /// <summary>
+    /// IST终端通过.NET Remoting调用的服务，由D-COM.Config注册
+    /// </summary>
+    public class RemotingServer : MarshalByRefObject
+    {
+        public static CTLInterface CtlInterface;
+        public static IWorkerEvt WorkerEvt;
+    }
+}
