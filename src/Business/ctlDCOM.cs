@@ -104,10 +104,10 @@ namespace MISAREN.DCOM.Business
             string[] fileList = Directory.GetFiles(dir, ConfigInfoXML.IscpLogWildName);
             Array.Sort(fileList);
 
-            // Deletes indices Length-_logCount down to 0. With 40 files and _logCount 30 it
-            // removes indices 10..0 (11 files) and keeps 29. With fewer files than _logCount the
+            // Deletes indices Length-_logCount-1 down to 0. With 40 files and _logCount 30 it
+            // removes indices 9..0 (10 files) and keeps 30. With _logCount files or fewer the
             // start index is negative and nothing is deleted.
-            for (int i = fileList.Length - _logCount; i >= 0; i--)
+            for (int i = fileList.Length - _logCount - 1; i >= 0; i--)
             {
                 File.Delete(fileList[i]);
             }
@@ -381,7 +381,7 @@ namespace MISAREN.DCOM.Business
                 GlobalBuffer.GetInstance().ChangeSysDefXMLUserLoginStatus(false);            //初始设为未与服务器连接
                 uiInterface.ChangeCommunicationStateIcon(false);
 
-                // Keeps the newest log files; see deleteOutdateLog for the exact count.
+                // Keeps the newest 30 daily log files.
                 deleteOutdateLog(30);
                 FileTaskManager fileMgr = FileTaskManager.GetInstance();
 

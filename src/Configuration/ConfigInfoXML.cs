@@ -39,10 +39,10 @@ namespace MISAREN.DCOM.Configuration
             DspLanguage = "zh-CN";
             DisplayTransTaskInterval = 3;
             ServerPort = 9100;
-            BizFileBaseDir = "files\\biz";
-            AnnounceFileBaseDir = "files\\announce";
-            ISTUploadFileBaseDir = "files\\upload";
-            AutoUploadFileDir = "files\\autoupload";
+            BizFileBaseDir = "files/biz";
+            AnnounceFileBaseDir = "files/announce";
+            ISTUploadFileBaseDir = "files/upload";
+            AutoUploadFileDir = "files/autoupload";
         }
 
         public static ConfigInfoXML GetInstance()

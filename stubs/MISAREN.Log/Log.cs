@@ -51,6 +51,8 @@ namespace MISAREN.Log
     internal class FileLogger : ILog
     {
         private static readonly object fileLock = new object();
+        /// <summary>The level names written into the log file, by level value.</summary>
+        private static readonly string[] LevelNames = { "Debug", "Info", "Warning", "Error", "Message" };
         internal static readonly string LogDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "log");
 
         public event PublishMsgDgt PublishMsgEvent;
@@ -66,7 +68,7 @@ namespace MISAREN.Log
             lock (fileLock)
             {
                 File.AppendAllText(Path.Combine(LogDir, DateTime.Now.ToString("yyyy-MM-dd") + ".log"),
-                    DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "\t" + _level + "\t" + msg + Environment.NewLine, Encoding.UTF8);
+                    DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "\t" + LevelNames[(int)_level] + "\t" + msg + Environment.NewLine, new UTF8Encoding(false));
             }
             PublishMsgDgt handler = PublishMsgEvent;
             if (_publish && handler != null)

@@ -1,0 +1,240 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using MISAREN.DCOM;
+using MISAREN.DCOM.Business;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace DCOM.Tests
+{
+    /// <summary>
+    /// Runs code on one UI thread with a message loop, and answers dialogs when they show.
+    /// </summary>
+    public static class Ui
+    {
+        private static Control invoker;
+
+        static Ui()
+        {
+            ManualResetEvent ready = new ManualResetEvent(false);
+            Control created = null;
+            Thread thread = new Thread(delegate ()
+            {
+                created = new Control();
+                created.CreateControl();
+                ready.Set();
+                Application.Run();
+            });
+            thread.IsBackground = true;
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            ready.WaitOne();
+            invoker = created;
+        }
+
+        public static T Run<T>(Func<T> _func)
+        {
+            return (T)invoker.Invoke(_func);
+        }
+
+        public static void Run(Action _action)
+        {
+            invoker.Invoke(_action);
+        }
+
+        /// <summary>Runs the answer on the first form of type T that shows, once.</summary>
+        public static void Answer<T>(Action<T> _answer) where T : Form
+        {
+            Run(delegate
+            {
+                System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+                timer.Tick += delegate
+                {
+                    T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+                    if (form == null) return;
+                    timer.Stop();
+                    _answer(form);
+                };
+                timer.Start();
+            });
+        }
+
+        public static object Field(object _target, string _name)
+        {
+            return _target.GetType().GetField(_name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(_target);
+        }
+
+        public static object Call(object _target, string _name, params object[] _args)
+        {
+            return _target.GetType().GetMethod(_name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).Invoke(_target, _args);
+        }
+
+        public static void Click(Form _form, string _text)
+        {
+            _form.Controls.OfType<Button>().First(b => b.Text == _text).PerformClick();
+        }
+
+        /// <summary>Fills the login dialog's name and password and presses 登录.</summary>
+        public static void LocalLogin(frmLocalUserLogin _form, string _user, string _password)
+        {
+            ((TextBox)Field(_form, "txtUserName")).Text = _user;
+            ((TextBox)Field(_form, "txtPassword")).Text = _password;
+            Click(_form, "登录");
+        }
+    }
+
+    /// <summary>
+    /// The gateway started once in this process as Program.Main starts it, with the shipped
+    /// operator answering the local login, running its main window on the UI thread.
+    /// </summary>
+    public static class Gateway
+    {
+        private static frmDCOM form;
+        public static int InitResult;
+
+        public static frmDCOM Form
+        {
+            get
+            {
+                lock (typeof(Gateway))
+                {
+                    if (form == null)
+                    {
+                        Ui.Answer<frmLocalUserLogin>(f => Ui.LocalLogin(f, "admin", "123456"));
+                        Ui.Run(delegate
+                        {
+                            ctlDCOM.GetInstance().LoadConfig();
+                            form = new frmDCOM(ctlDCOM.GetInstance());
+                            InitResult = form.InitialDCOMForm();
+                            // the window is not shown, so that it takes no keyboard focus from the
+                            // gateways that tests start as processes; its handle serves BeginInvoke
+                            IntPtr handle = form.Handle;
+                        });
+                    }
+                    return form;
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// A gateway started as its own process by the README's way (copied output folder as working
+    /// folder, MONO_IOMAP=all, stubs/bin on PATH), driven with xdotool.
+    /// </summary>
+    public sealed class GatewayProcess : IDisposable
+    {
+        public readonly string Dir;
+        public readonly Process Process;
+
+        public static string RepoDir
+        {
+            get
+            {
+                string dir = AppDomain.CurrentDomain.BaseDirectory;
+                while (!Directory.Exists(Path.Combine(dir, "stubs", "bin"))) dir = Path.GetDirectoryName(dir);
+                return dir;
+            }
+        }
+
+        /// <summary>
+        /// Starts a copy of the gateway; its listening ports are moved by 100 so that it does not
+        /// meet the gateway this test process runs. _extraPath goes first on PATH.
+        /// </summary>
+        public GatewayProcess(string _extraPath = null)
+        {
+            Dir = Path.Combine(Path.GetTempPath(), "dcom-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Dir);
+            foreach (string file in Directory.GetFiles(Path.Combine(RepoDir, "src", "bin", "Debug", "net48")))
+            {
+                File.Copy(file, Path.Combine(Dir, Path.GetFileName(file)));
+            }
+            string remoting = Path.Combine(Dir, "D-COM.Config");
+            File.WriteAllText(remoting, File.ReadAllText(remoting).Replace("port=\"9102\"", "port=\"9202\""));
+            ProcessStartInfo start = new ProcessStartInfo("mono", "DCOM.exe") { WorkingDirectory = Dir, UseShellExecute = false };
+            start.EnvironmentVariables["MONO_IOMAP"] = "all";
+            start.EnvironmentVariables["PATH"] = (_extraPath == null ? "" : _extraPath + ":") + Path.Combine(RepoDir, "stubs", "bin") + ":" + Environment.GetEnvironmentVariable("PATH");
+            Process = Process.Start(start);
+        }
+
+        public string LogText
+        {
+            get
+            {
+                string file = Path.Combine(Dir, "log", DateTime.Now.ToString("yyyy-MM-dd") + ".log");
+                if (!File.Exists(file)) return "";
+                using (StreamReader reader = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                {
+                    return reader.ReadToEnd();
+                }
+            }
+        }
+
+        public bool WaitForLog(string _text, int _seconds = 30)
+        {
+            for (int i = 0; i < _seconds * 10; i++)
+            {
+                if (LogText.Contains(_text)) return true;
+                Thread.Sleep(100);
+            }
+            return false;
+        }
+
+        /// <summary>Sends key names (xdotool key) or, with a leading '=', text (xdotool type).</summary>
+        public static void Keys(params string[] _keys)
+        {
+            foreach (string key in _keys)
+            {
+                Thread.Sleep(800);
+                xdotool(key.StartsWith("=") ? "type " + key.Substring(1) : "key " + key);
+            }
+            Thread.Sleep(500);
+        }
+
+        /// <summary>
+        /// Gives the main window back the keyboard focus, which nothing does after a message box
+        /// closes (there is no window manager). The gateway this test process runs is never shown.
+        /// </summary>
+        public void RefocusMainWindow()
+        {
+            xdotool("windowfocus " + xdotool("search --onlyvisible --name D-COM").Split('\n')[0]);
+        }
+
+        private static string xdotool(string _args)
+        {
+            Process run = Process.Start(new ProcessStartInfo("xdotool", _args) { UseShellExecute = false, RedirectStandardOutput = true });
+            string output = run.StandardOutput.ReadToEnd();
+            run.WaitForExit();
+            return output.Trim();
+        }
+
+        /// <summary>Waits for the local login dialog and clicks on it (it shows in the middle of the screen).</summary>
+        public void WaitForLoginDialog()
+        {
+            Assert.True(WaitForLog("开始显示本地用户登录窗体"));
+            Thread.Sleep(1000);
+            string[] size = xdotool("getdisplaygeometry").Split(' ');
+            xdotool("mousemove " + (int.Parse(size[0]) / 2 - 130) + " " + (int.Parse(size[1]) / 2 - 40) + " click 1");
+        }
+
+        /// <summary>Waits for the login dialog and logs the shipped operator in.</summary>
+        public void LoginShippedOperator()
+        {
+            WaitForLoginDialog();
+            Keys("=admin", "Tab", "=123456", "Return");
+            Assert.True(WaitForLog("欢迎使用D-COM通信网关"));
+        }
+
+        public void Dispose()
+        {
+            if (!Process.HasExited) Process.Kill();
+            Process.WaitForExit();
+            Directory.Delete(Dir, true);
+        }
+    }
+}
