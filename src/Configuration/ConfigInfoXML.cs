@@ -43,6 +43,7 @@ namespace MISAREN.DCOM.Configuration
             AnnounceFileBaseDir = "files/announce";
             ISTUploadFileBaseDir = "files/upload";
             AutoUploadFileDir = "files/autoupload";
+            UserConfigDir = "files/userconfig";
         }
 
         public static ConfigInfoXML GetInstance()
@@ -87,6 +88,10 @@ namespace MISAREN.DCOM.Configuration
         public string AnnounceFileBaseDir { get; set; }
         public string ISTUploadFileBaseDir { get; set; }
         public string AutoUploadFileDir { get; set; }
+        /// <summary>
+        /// 终端配置目录，即USERCONFIG.ZIP的内容
+        /// </summary>
+        public string UserConfigDir { get; set; }
         public int StoreFileDateCount { get; set; }
         public int RecvRate { get; set; }
         public int SendRate { get; set; }

@@ -30,8 +30,16 @@ namespace MISAREN.DCOM.ISTUserManagement
         {
         }
 
+        public const string EKEY_CFG_FILE_NAME = "EKey.cfg";
+
+        /// <summary>
+        /// 把是否使用EKey写入终端配置目录，终端从那里读取
+        /// </summary>
         public static void UpdateISTEkeyCfg(bool _useEKey)
         {
+            string dir = ConfigInfoXML.GetInstance().UserConfigDir;
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, EKEY_CFG_FILE_NAME), "UseEKey=" + _useEKey);
         }
     }
 }

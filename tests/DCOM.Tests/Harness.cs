@@ -20,6 +20,10 @@ namespace DCOM.Tests
     {
         private static Control invoker;
 
+        /// <summary>How the next message boxes are answered, and what they said.</summary>
+        public static DialogResult MessageBoxAnswer = DialogResult.OK;
+        public static readonly System.Collections.Generic.List<string> MessageBoxTexts = new System.Collections.Generic.List<string>();
+
         static Ui()
         {
             ManualResetEvent ready = new ManualResetEvent(false);
@@ -36,6 +40,19 @@ namespace DCOM.Tests
             thread.Start();
             ready.WaitOne();
             invoker = created;
+            Run(delegate
+            {
+                System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+                timer.Tick += delegate
+                {
+                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm" && f.Visible).ToList())
+                    {
+                        MessageBoxTexts.Add((string)Field(box, "msgbox_text"));
+                        box.DialogResult = MessageBoxAnswer;
+                    }
+                };
+                timer.Start();
+            });
         }
 
         public static T Run<T>(Func<T> _func)
@@ -67,7 +84,17 @@ namespace DCOM.Tests
 
         public static object Field(object _target, string _name)
         {
-            return _target.GetType().GetField(_name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(_target);
+            for (Type type = _target.GetType(); type != null; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(_name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
+                if (field != null) return field.GetValue(_target);
+            }
+            throw new MissingFieldException(_name);
+        }
+
+        public static T Field<T>(object _target, string _name)
+        {
+            return (T)Field(_target, _name);
         }
 
         public static object Call(object _target, string _name, params object[] _args)
