@@ -2958,8 +2958,6 @@ namespace MISAREN.DCOM
                 "确定要退出程序吗？（提示：程序退出时需进行一些关闭工作，请耐心等候！）", 
                 "退出程序", MessageBoxButtons.OKCancel))          
             {
-                // 清除卫通界面登录状态
-                GlobalBuffer.GetInstance().HasRequireLogin = false;
                 // StartedClose stops handleNewMessage from posting to the list view while the form
                 // is being torn down.
                 this.StartedClose = true;

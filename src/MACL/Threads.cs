@@ -1,4 +1,5 @@
 using System;
+using System.Windows.Forms;
 using System.Xml;
 using MISAREN.Log;
 using MISAREN.DCOM.Business.XMLMessageHandling;
@@ -51,7 +52,11 @@ namespace MISAREN.DCOM.MACL
                 switch (element.Name)
                 {
                     case "SystemUpdate":
-                        IscpLogin.GetInstance().UiInterface.OnSystemUpdate(element.GetAttribute("Main"), element.GetAttribute("Update"));
+                        // 界面的处理函数直接操作窗体，交给主窗体的线程执行
+                        IscpLogin.GetInstance().MainWindow.BeginInvoke(new MethodInvoker(delegate
+                        {
+                            IscpLogin.GetInstance().UiInterface.OnSystemUpdate(element.GetAttribute("Main"), element.GetAttribute("Update"));
+                        }));
                         break;
                     default:
                         publish(LogLevel.Warning, "未处理的报文:" + element.Name);

@@ -40,6 +40,7 @@ namespace MISAREN.DCOM.MACL
             flag = myFlag;
             thread = new Thread(delegate ()
             {
+                RunningPosition = "运行";
                 _publish(LogLevel.Info, name + "启动");
                 while (myFlag.Running)
                 {

@@ -182,10 +182,9 @@ namespace DCOM.Tests
         [Fact]
         public void OkAsksToRestartSavesOnYesAndClosesTheMainWindow()
         {
-            frmDCOM main = Gateway.Form;
             string configFile = ConfigInfoXML.GetInstance().ConfigFilePath;
             string shipped = File.ReadAllText(configFile);
-            frmDCOM parent = Ui.Run(() => { frmDCOM form = new frmDCOM(ctlDCOM.GetInstance()); IntPtr handle = form.Handle; return form; });
+            frmDCOM parent = Gateway.SecondWindow();
             frmManageConfig dialog = open(parent);
             try
             {
@@ -227,9 +226,7 @@ namespace DCOM.Tests
                 File.WriteAllText(configFile, shipped);
                 string error = "";
                 ConfigInfoXML.GetInstance().LoadEx(ref error);
-                ctlDCOM.GetInstance().UiInterface = main.UiInterface;
-                MonitorServer.GetInstance().Start();
-                XMLStreamServer.GetInstance().Start();
+                Gateway.RestoreMain();
                 close(dialog);
             }
         }

@@ -122,6 +122,31 @@ namespace DCOM.Tests
     /// </summary>
     public static class Gateway
     {
+        /// <summary>
+        /// A second main window on the same controller, for a test that closes it. Its constructor
+        /// points the controller's UI interface and the shared logger at it; RestoreMain points them
+        /// back at the gateway's window and starts again the servers its closing stopped.
+        /// </summary>
+        public static frmDCOM SecondWindow()
+        {
+            frmDCOM main = Form;
+            return Ui.Run(() => { frmDCOM form = new frmDCOM(ctlDCOM.GetInstance()); CreateHandles(form); return form; });
+        }
+
+        public static void RestoreMain()
+        {
+            ctlDCOM.GetInstance().UiInterface = form.UiInterface;
+            MISAREN.DCOM.Common.GlobalBuffer.GetInstance().Logger = Ui.Field<MISAREN.Log.ILog>(form, "logger");
+            MISAREN.DCOM.Monitor.MonitorServer.GetInstance().Start();
+            MISAREN.DCOM.XMLStreamUI.XMLStreamServer.GetInstance().Start();
+        }
+
+        public static void CreateHandles(Control _control)
+        {
+            IntPtr handle = _control.Handle;
+            foreach (Control child in _control.Controls) CreateHandles(child);
+        }
+
         private static frmDCOM form;
         public static int InitResult;
 
@@ -140,8 +165,9 @@ namespace DCOM.Tests
                             form = new frmDCOM(ctlDCOM.GetInstance());
                             InitResult = form.InitialDCOMForm();
                             // the window is not shown, so that it takes no keyboard focus from the
-                            // gateways that tests start as processes; its handle serves BeginInvoke
-                            IntPtr handle = form.Handle;
+                            // gateways that tests start as processes; the handles of it and its
+                            // controls are made, so that other threads' calls are marshalled to it
+                            CreateHandles(form);
                         });
                     }
                     return form;
@@ -262,6 +288,78 @@ namespace DCOM.Tests
             if (!Process.HasExited) Process.Kill();
             Process.WaitForExit();
             Directory.Delete(Dir, true);
+        }
+    }
+}
+
+namespace DCOM.Tests
+{
+    /// <summary>
+    /// The ISCP stand-in (stubs/ISCPServer) as a process on a loopback port, with its printed lines.
+    /// </summary>
+    public sealed class IscpStandIn : IDisposable
+    {
+        public readonly int Port;
+        public readonly string Dir;
+        public readonly string FilesDir;
+        public readonly string UploadDir;
+        public readonly System.Collections.Generic.List<string> Lines = new System.Collections.Generic.List<string>();
+        private readonly Process process;
+        private static int nextPort = 19100;
+
+        public IscpStandIn(string _extraArgs = "", Action<string> _prepareFiles = null)
+        {
+            Port = Interlocked.Increment(ref nextPort);
+            Dir = Path.Combine(Path.GetTempPath(), "iscp-" + Guid.NewGuid().ToString("N"));
+            FilesDir = Path.Combine(Dir, "files");
+            UploadDir = Path.Combine(Dir, "uploads");
+            Directory.CreateDirectory(FilesDir);
+            File.WriteAllText(Path.Combine(Dir, "users.txt"), "user1=pw1\n");
+            if (_prepareFiles != null) _prepareFiles(FilesDir);
+            string exe = Path.Combine(GatewayProcess.RepoDir, "stubs", "ISCPServer", "bin", "Debug", "net48", "ISCPServer.exe");
+            process = Process.Start(new ProcessStartInfo("mono", exe + " " + Port + " " + Path.Combine(Dir, "users.txt") + " " + FilesDir + " " + UploadDir + " " + _extraArgs)
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true
+            });
+            process.OutputDataReceived += (sender, e) => { if (e.Data != null) lock (Lines) Lines.Add(e.Data); };
+            process.BeginOutputReadLine();
+            Assert.True(WaitFor("LISTENING"));
+        }
+
+        public bool WaitFor(string _text, int _seconds = 15)
+        {
+            for (int i = 0; i < _seconds * 10; i++)
+            {
+                lock (Lines) if (Lines.Exists(l => l.Contains(_text))) return true;
+                Thread.Sleep(100);
+            }
+            return false;
+        }
+
+        public void Stop()
+        {
+            if (!process.HasExited) process.Kill();
+            process.WaitForExit();
+        }
+
+        public void Dispose()
+        {
+            Stop();
+            Directory.Delete(Dir, true);
+        }
+    }
+
+    public static class Wait
+    {
+        public static bool Until(Func<bool> _condition, int _seconds = 15)
+        {
+            for (int i = 0; i < _seconds * 10; i++)
+            {
+                if (_condition()) return true;
+                Thread.Sleep(100);
+            }
+            return false;
         }
     }
 }

@@ -42,6 +42,25 @@ namespace DCOM.Tests
         }
 
         [Fact]
+        public void ClosingCancelledKeepsTheWindow()
+        {
+            frmDCOM second = Gateway.SecondWindow();
+            try
+            {
+                Ui.MessageBoxTexts.Clear();
+                Ui.MessageBoxAnswer = DialogResult.Cancel;
+                Ui.Run(() => second.Close());
+                Assert.Equal(new[] { "确定要退出程序吗？（提示：程序退出时需进行一些关闭工作，请耐心等候！）" }, Ui.MessageBoxTexts);
+                Assert.False(second.IsDisposed);
+            }
+            finally
+            {
+                Ui.MessageBoxAnswer = DialogResult.OK;
+                Gateway.RestoreMain();
+            }
+        }
+
+        [Fact]
         public void ClosingAsksThenSavesConfigurationAndEnds()
         {
             using (GatewayProcess gateway = new GatewayProcess())
@@ -49,9 +68,6 @@ namespace DCOM.Tests
                 gateway.LoginShippedOperator();
                 string configFile = Path.Combine(gateway.Dir, ConfigInfoXML.CONFIG_FILE_NAME);
                 DateTime shipped = File.GetLastWriteTime(configFile);
-                GatewayProcess.Keys("ctrl+shift+x", "Escape");
-                Assert.False(gateway.Process.WaitForExit(2000));
-                gateway.RefocusMainWindow();
                 GatewayProcess.Keys("ctrl+shift+x", "Return");
                 Assert.True(gateway.Process.WaitForExit(20000), "still running");
                 Assert.True(File.GetLastWriteTime(configFile) > shipped, "not saved");

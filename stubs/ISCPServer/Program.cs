@@ -1,0 +1,168 @@
+// Stand-in for the central ISCP server, which cannot be had here. A console program that answers
+// the gateway's messages from its own data (see the README's "ISCP stand-in" section):
+//   ISCPServer <port> <users file> <files folder> <upload folder> [--times IST=93000-150000,...] [--update <name>]
+// The users file holds "user=password" lines; the files folder holds the files to hand out, and
+// types.txt beside them ("name=TYPE" lines; other files are DATA); older files lie in <date>/ subfolders.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Xml;
+using misaren.WanM.DotNetWanM;
+
+namespace ISCPServer
+{
+    internal class Session
+    {
+        public Connection Connection;
+        public string User;
+        public readonly Dictionary<int, string> Files = new Dictionary<int, string>();
+        public readonly Dictionary<int, FileStream> Uploads = new Dictionary<int, FileStream>();
+        public readonly Dictionary<int, string> UploadNames = new Dictionary<int, string>();
+    }
+
+    public static class Program
+    {
+        private static Dictionary<string, string> users;
+        private static string filesDir;
+        private static string uploadDir;
+        private static string times = "IST=93000-150000";
+        private static string update;
+        private static int nextFileId = 1;
+
+        public static int Main(string[] args)
+        {
+            if (args.Length < 4)
+            {
+                Console.Error.WriteLine("usage: ISCPServer <port> <users file> <files folder> <upload folder> [--times IST=93000-150000,...] [--update <name>]");
+                return 2;
+            }
+            users = readPairs(args[1]);
+            filesDir = args[2];
+            uploadDir = args[3];
+            Directory.CreateDirectory(uploadDir);
+            for (int i = 4; i + 1 < args.Length; i += 2)
+            {
+                if (args[i] == "--times") times = args[i + 1];
+                if (args[i] == "--update") update = args[i + 1];
+            }
+            TcpListener listener = new TcpListener(IPAddress.Loopback, int.Parse(args[0]));
+            listener.Start();
+            Console.WriteLine("LISTENING " + args[0]);
+            while (true)
+            {
+                Connection connection = new Connection(listener.AcceptTcpClient());
+                Thread thread = new Thread(delegate () { serve(new Session { Connection = connection }); });
+                thread.IsBackground = true;
+                thread.Start();
+            }
+        }
+
+        private static Dictionary<string, string> readPairs(string _file)
+        {
+            Dictionary<string, string> pairs = new Dictionary<string, string>();
+            if (!File.Exists(_file)) return pairs;
+            foreach (string line in File.ReadAllLines(_file))
+            {
+                int eq = line.IndexOf('=');
+                if (eq > 0) pairs[line.Substring(0, eq).Trim()] = line.Substring(eq + 1).Trim();
+            }
+            return pairs;
+        }
+
+        private static string build(string _name, params object[] _fields)
+        {
+            XmlElement element = new XmlDocument().CreateElement(_name);
+            for (int i = 0; i + 1 < _fields.Length; i += 2) element.SetAttribute(_fields[i].ToString(), Convert.ToString(_fields[i + 1], CultureInfo.InvariantCulture));
+            return element.OuterXml;
+        }
+
+        private static void send(Session _session, string _message)
+        {
+            Console.WriteLine("SENT " + (_message.Length > 200 ? _message.Substring(0, 200) + "..." : _message));
+            _session.Connection.Send(_message);
+        }
+
+        private static void serve(Session _session)
+        {
+            string message;
+            while ((message = _session.Connection.Receive()) != null)
+            {
+                XmlElement request;
+                try
+                {
+                    XmlDocument doc = new XmlDocument();
+                    doc.LoadXml(message);
+                    request = doc.DocumentElement;
+                }
+                catch (XmlException)
+                {
+                    Console.WriteLine("BAD " + message);
+                    continue;
+                }
+                Console.WriteLine("RECV " + request.Name + (request.Name == "Login" ? " " + request.GetAttribute("User") : ""));
+                try
+                {
+                    handle(_session, request);
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine("ERROR " + ex.Message);
+                }
+            }
+            Console.WriteLine("CLOSED " + _session.User);
+        }
+
+        private static void handle(Session _session, XmlElement _request)
+        {
+            switch (_request.Name)
+            {
+                case "Login":
+                    login(_session, _request);
+                    break;
+                case "Logoff":
+                    Console.WriteLine("LOGOFF " + _session.User);
+                    _session.Connection.Close();
+                    break;
+                case "Log":
+                    Console.WriteLine("LOG " + _session.User + ": " + _request.GetAttribute("Text"));
+                    break;
+                default:
+                    Console.WriteLine("UNKNOWN " + _request.Name);
+                    break;
+            }
+        }
+
+        private static void login(Session _session, XmlElement _request)
+        {
+            string user = _request.GetAttribute("User");
+            string password;
+            if (!users.TryGetValue(user, out password) || password != _request.GetAttribute("Password"))
+            {
+                send(_session, build("LoginResult", "Result", "Fail", "Reason", "用户名或密码错误"));
+                return;
+            }
+            _session.User = user;
+            XmlDocument doc = new XmlDocument();
+            XmlElement result = doc.CreateElement("LoginResult");
+            result.SetAttribute("Result", "OK");
+            foreach (string market in times.Split(','))
+            {
+                string[] parts = market.Split('=', '-');
+                XmlElement time = doc.CreateElement("ServiceTime");
+                time.SetAttribute("Market", parts[0]);
+                time.SetAttribute("Open", parts[1]);
+                time.SetAttribute("Close", parts[2]);
+                result.AppendChild(time);
+            }
+            send(_session, result.OuterXml);
+            if (update != null)
+            {
+                send(_session, build("SystemUpdate", "Main", "DCOM.exe", "Update", update));
+            }
+        }
+    }
+}
