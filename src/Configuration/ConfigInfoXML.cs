@@ -39,6 +39,8 @@ namespace MISAREN.DCOM.Configuration
             DspLanguage = "zh-CN";
             DisplayTransTaskInterval = 3;
             ServerPort = 9100;
+            XMLStreamPort = 9101;
+            MonitorPort = 9103;
             BizFileBaseDir = "files/biz";
             AnnounceFileBaseDir = "files/announce";
             ISTUploadFileBaseDir = "files/upload";
@@ -81,6 +83,11 @@ namespace MISAREN.DCOM.Configuration
         /// ISCP主站的端口
         /// </summary>
         public int ServerPort { get; set; }
+        /// <summary>
+        /// XML流服务和监控服务在本机监听的端口
+        /// </summary>
+        public int XMLStreamPort { get; set; }
+        public int MonitorPort { get; set; }
         public string DateTimeFormatShortDate { get; set; }
         public string DspLanguage { get; set; }
         public int DisplayTransTaskInterval { get; set; }

@@ -105,12 +105,51 @@ namespace MISAREN.DCOM.Monitor
             return instance;
         }
 
+        /// <summary>
+        /// 网关状态：链路状态，各线程的状态和运行位置
+        /// </summary>
+        public static string StateLine()
+        {
+            return "链路:" + GlobalBuffer.GetInstance().CommStatus
+                + ",接收线程:" + RecvMsgThread.GetThreadState() + "/" + RecvMsgThread.RunningPosition
+                + ",发送指令线程:" + SendInstDataThread.GetThreadState() + "/" + SendInstDataThread.RunningPosition
+                + ",发送文件数据线程:" + SendFileDataThread.GetThreadState() + "/" + SendFileDataThread.RunningPosition;
+        }
+
         public void Start()
         {
+            TcpListener current = new TcpListener(IPAddress.Loopback, ConfigInfoXML.GetInstance().MonitorPort);
+            current.Start();
+            listener = current;
+            Thread thread = new Thread(delegate ()
+            {
+                try
+                {
+                    while (true)
+                    {
+                        using (TcpClient client = current.AcceptTcpClient())
+                        {
+                            byte[] line = Encoding.UTF8.GetBytes(StateLine() + "\r\n");
+                            client.GetStream().Write(line, 0, line.Length);
+                        }
+                    }
+                }
+                catch (SocketException)
+                {
+                    // Quit停止了监听
+                }
+            });
+            thread.IsBackground = true;
+            thread.Start();
         }
 
         public void Quit()
         {
+            if (listener != null)
+            {
+                listener.Stop();
+                listener = null;
+            }
         }
     }
 }

@@ -148,6 +148,7 @@ namespace MISAREN.OnlineUpgrade
             Controls.Add(txtExplanation);
             Controls.Add(lblVersion);
             Controls.Add(buttons);
+            AcceptButton = btnUpdate;
             CancelButton = btnCancel;
         }
 

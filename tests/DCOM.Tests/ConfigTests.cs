@@ -226,7 +226,7 @@ namespace DCOM.Tests
                 File.WriteAllText(configFile, shipped);
                 string error = "";
                 ConfigInfoXML.GetInstance().LoadEx(ref error);
-                Gateway.RestoreMain();
+                Gateway.RestoreMain(true);
                 close(dialog);
             }
         }

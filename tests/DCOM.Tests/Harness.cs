@@ -65,6 +65,23 @@ namespace DCOM.Tests
             invoker.Invoke(_action);
         }
 
+        /// <summary>Runs the answer on the first form that shows and matches, once.</summary>
+        public static void AnswerForm(Func<Form, bool> _match, Action<Form> _answer)
+        {
+            Run(delegate
+            {
+                System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+                timer.Tick += delegate
+                {
+                    Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && _match(f));
+                    if (form == null) return;
+                    timer.Stop();
+                    _answer(form);
+                };
+                timer.Start();
+            });
+        }
+
         /// <summary>Runs the answer on the first form of type T that shows, once.</summary>
         public static void Answer<T>(Action<T> _answer) where T : Form
         {
@@ -102,9 +119,19 @@ namespace DCOM.Tests
             return _target.GetType().GetMethod(_name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).Invoke(_target, _args);
         }
 
-        public static void Click(Form _form, string _text)
+        public static void Click(Control _parent, string _text)
         {
-            _form.Controls.OfType<Button>().First(b => b.Text == _text).PerformClick();
+            find(_parent, _text).PerformClick();
+        }
+
+        private static Button find(Control _parent, string _text)
+        {
+            foreach (Control child in _parent.Controls)
+            {
+                Button found = child as Button != null && child.Text == _text ? (Button)child : find(child, _text);
+                if (found != null) return found;
+            }
+            return null;
         }
 
         /// <summary>Fills the login dialog's name and password and presses 登录.</summary>
@@ -133,12 +160,15 @@ namespace DCOM.Tests
             return Ui.Run(() => { frmDCOM form = new frmDCOM(ctlDCOM.GetInstance()); CreateHandles(form); return form; });
         }
 
-        public static void RestoreMain()
+        public static void RestoreMain(bool _closed)
         {
             ctlDCOM.GetInstance().UiInterface = form.UiInterface;
             MISAREN.DCOM.Common.GlobalBuffer.GetInstance().Logger = Ui.Field<MISAREN.Log.ILog>(form, "logger");
-            MISAREN.DCOM.Monitor.MonitorServer.GetInstance().Start();
-            MISAREN.DCOM.XMLStreamUI.XMLStreamServer.GetInstance().Start();
+            if (_closed)
+            {
+                MISAREN.DCOM.Monitor.MonitorServer.GetInstance().Start();
+                MISAREN.DCOM.XMLStreamUI.XMLStreamServer.GetInstance().Start();
+            }
         }
 
         public static void CreateHandles(Control _control)
@@ -209,6 +239,8 @@ namespace DCOM.Tests
             }
             string remoting = Path.Combine(Dir, "D-COM.Config");
             File.WriteAllText(remoting, File.ReadAllText(remoting).Replace("port=\"9102\"", "port=\"9202\""));
+            string config = Path.Combine(Dir, "DCOMConfig.xml");
+            File.WriteAllText(config, File.ReadAllText(config).Replace(">9101<", ">9201<").Replace(">9103<", ">9203<"));
             ProcessStartInfo start = new ProcessStartInfo("mono", "DCOM.exe") { WorkingDirectory = Dir, UseShellExecute = false };
             start.EnvironmentVariables["MONO_IOMAP"] = "all";
             start.EnvironmentVariables["PATH"] = (_extraPath == null ? "" : _extraPath + ":") + Path.Combine(RepoDir, "stubs", "bin") + ":" + Environment.GetEnvironmentVariable("PATH");
@@ -287,7 +319,14 @@ namespace DCOM.Tests
         {
             if (!Process.HasExited) Process.Kill();
             Process.WaitForExit();
+            // a gateway that an update started again from this folder
+            Process.Start(new ProcessStartInfo("pkill", "-f " + Dir) { UseShellExecute = false }).WaitForExit();
             Directory.Delete(Dir, true);
+        }
+
+        public int LogCount(string _text)
+        {
+            return LogText.Split('\n').Count(l => l.Contains(_text));
         }
     }
 }

@@ -56,7 +56,7 @@ namespace DCOM.Tests
             finally
             {
                 Ui.MessageBoxAnswer = DialogResult.OK;
-                Gateway.RestoreMain();
+                Gateway.RestoreMain(false);
             }
         }
 
