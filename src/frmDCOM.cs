@@ -1130,10 +1130,10 @@ namespace MISAREN.DCOM
                     _remainTime = "?秒";
                 }else{
                     long remainSecond = (_clientFileTask.CFTInfo.FileLength - currentPos) / deltSeconds;
-                    // The remaining span is built from remainSecond * 1000 ticks. Days, hours and
-                    // minutes are appended only when they are non-zero, and seconds are always
-                    // appended.
-                    TimeSpan _subtime = new TimeSpan(remainSecond * 1000);
+                    // remainSecond is in milliseconds (bytes left over bytes per millisecond), so
+                    // the span is built from remainSecond * 10000 ticks. Days, hours and minutes
+                    // are appended only when they are non-zero, and seconds are always appended.
+                    TimeSpan _subtime = new TimeSpan(remainSecond * 10000);
                     if (0 != _subtime.Days)
                     {
                         _remainTime += _subtime.Days.ToString()+"天";
@@ -1714,11 +1714,15 @@ namespace MISAREN.DCOM
                         return;
                     }
                     ClientFileTask ClientFileTask = this.c1fgFileTask.Rows[idx].Node.Key as ClientFileTask;
-                    // The start item gets a different label for the user configuration package.
-                    // The label is not reset for later files.
+                    // The start item gets a different label for the user configuration package,
+                    // and its own label back for every other file.
                     if (ClientFileTask.CFTInfo.FileName == "USERCONFIG.ZIP" )
                     {
                         this.itemStart.Text = "开始传输并同步配置";
+                    }
+                    else
+                    {
+                        this.itemStart.Text = "开始传输";
                     }
                     this.itemDir.Enabled = true;
                     this.itemStart.Enabled = true;

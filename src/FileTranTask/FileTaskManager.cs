@@ -2,7 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Xml;
 using MISAREN.Log;
+using MISAREN.DCOM.Business.XMLMessageHandling;
+using MISAREN.DCOM.WanM;
 using MISAREN.DCOM.Common;
 using MISAREN.DCOM.Configuration;
 using MISAREN.DCOM.ControlerInterface;
@@ -111,21 +114,11 @@ namespace MISAREN.DCOM.FileTranTask
         /// </summary>
         public void DeactiveFileTask()
         {
-            ClientFileTask task = GetFileTaskByFileId(ActiveFileId);
-            if (ActiveFS != null)
+            lock (fileTasks)
             {
-                ActiveFS.Close();
-                ActiveFS = null;
+                endActiveTask(GetFileTaskByFileId(ActiveFileId), FileTaskStatus.TransferError);
+                pendingDownloads.Clear();
             }
-            if (task != null && task.CFTInfo.Status == FileTaskStatus.Transfering)
-            {
-                task.CFTInfo.Status = FileTaskStatus.TransferError;
-            }
-            lock (TransferingTasks)
-            {
-                TransferingTasks.Clear();
-            }
-            ActiveFileId = -1;
         }
 
         /// <summary>
@@ -180,29 +173,238 @@ namespace MISAREN.DCOM.FileTranTask
             return int.Parse(task.CFTInfo.ProgressString.TrimEnd('%', ' '));
         }
 
+        /// <summary>
+        /// 手动下载类型的文件，开始下载
+        /// </summary>
         public RSERV_ERR_TYPE DownloadManualDnldTypeFile(int _fileID)
         {
-            return RSERV_ERR_TYPE.REMOTING_SERVER_ERR_FILE_TASK;
+            ClientFileTask task = GetFileTaskByFileId(_fileID);
+            if (task == null || GlobalBuffer.GetInstance().CommStatus != COMMSTATUS.Connected)
+            {
+                return RSERV_ERR_TYPE.REMOTING_SERVER_ERR_FILE_TASK;
+            }
+            queueDownload(task);
+            return RSERV_ERR_TYPE.REMOTING_SERVER_ERR_OK;
         }
 
         public bool DownloadConfigFile()
         {
-            return false;
+            return sendToISCP(IscpMessage.Build("FileReq", "Name", USERCONFIG_FILE_NAME));
         }
 
+        /// <summary>
+        /// 向主站要以前日期的文件，主站以文件通知回答
+        /// </summary>
         public bool DownloadOutdatedFile(DateTime _date, string _fileFullName, int _fileID)
         {
-            return false;
+            return sendToISCP(IscpMessage.Build("FileReq", "Name", Path.GetFileName(_fileFullName), "Date", _date.ToString("yyyy-MM-dd")));
         }
 
+        /// <summary>
+        /// 通知主站停止传输，该文件任务置为传输失败
+        /// </summary>
         public bool DoSendEndingTranFileDataReq(uint _fileId, bool _isDownload, DCOMSystemBizFlag _flag)
         {
-            return false;
+            if (!sendToISCP(IscpMessage.Build("FileStop", "FileId", _fileId)))
+            {
+                return false;
+            }
+            ClientFileTask task = GetFileTaskByFileId((int)_fileId);
+            lock (fileTasks)
+            {
+                if (ActiveFileId == (int)_fileId)
+                {
+                    endActiveTask(task, FileTaskStatus.TransferError);
+                }
+                else if (task != null)
+                {
+                    pendingDownloads.Remove(task);
+                    task.CFTInfo.Status = FileTaskStatus.TransferError;
+                }
+            }
+            return true;
         }
 
         public bool doSendUserConfigToISCP()
         {
             return false;
+        }
+
+        public const string USERCONFIG_FILE_NAME = "USERCONFIG.ZIP";
+        public const string AUTHLIST_FILE_NAME = "AuthList.dat";
+        /// <summary>
+        /// 每次请求的文件数据字节数
+        /// </summary>
+        public const int FILE_BLOCK_SIZE = 65536;
+        private readonly List<ClientFileTask> pendingDownloads = new List<ClientFileTask>();
+        private bool awaitingData;
+        private DateTime blockRequestTime;
+
+        private bool sendToISCP(string _message)
+        {
+            if (GlobalBuffer.GetInstance().CommStatus != COMMSTATUS.Connected)
+            {
+                return false;
+            }
+            try
+            {
+                WanMCommProxy.GetInstance().Send(_message);
+                return true;
+            }
+            catch (IOException ex)
+            {
+                Logger.PublishMsg(LogLevel.Error, true, "向ISCP主站发送失败，原因:" + ex.Message);
+                return false;
+            }
+        }
+
+        private void queueDownload(ClientFileTask _task)
+        {
+            lock (fileTasks)
+            {
+                if (_task.CFTInfo.Status == FileTaskStatus.WaitTransfering && !pendingDownloads.Contains(_task))
+                {
+                    pendingDownloads.Add(_task);
+                }
+            }
+        }
+
+        /// <summary>
+        /// 主站的文件通知：建立文件任务，自动下载类型的文件(设置了自动下载所有文件时全部文件)排队下载
+        /// </summary>
+        public void OnFileNotice(XmlElement _notice)
+        {
+            string code = _notice.GetAttribute("Type");
+            FileTypeItem type;
+            if (!TypeInfo.Types.TryGetValue(code, out type))
+            {
+                type = new FileTypeItem { Code = code, Title = code, IsAutoDownload = true };
+            }
+            DateTime date = DateTime.ParseExact(_notice.GetAttribute("Date"), "yyyy-MM-dd", CultureInfo.InvariantCulture);
+            string dir = Path.Combine(type.IsAnnounce ? config.AnnounceFileBaseDir : config.BizFileBaseDir, date.ToString(config.DateTimeFormatShortDate));
+            ClientFileTask task = new ClientFileTask();
+            task.CFTInfo.FileId = int.Parse(_notice.GetAttribute("FileId"));
+            task.CFTInfo.FileName = _notice.GetAttribute("Name");
+            task.CFTInfo.FileLength = long.Parse(_notice.GetAttribute("Length"));
+            task.CFTInfo.FileTime = DateTime.ParseExact(_notice.GetAttribute("Time"), "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+            task.CFTInfo.GroupTitle = type.Title;
+            task.CFTInfo.Side = "下载";
+            task.CFTInfo.Receiver = config.UserName;
+            task.CFTInfo.FilePath = Path.GetFullPath(Path.Combine(dir, task.CFTInfo.FileName));
+            lock (fileTasks)
+            {
+                fileTasks.Add(task);
+            }
+            UIInterface.OnAddedOneFileTask(task);
+            if (type.IsAutoDownload || config.AutoDnldMDTypeFile)
+            {
+                queueDownload(task);
+            }
+        }
+
+        /// <summary>
+        /// 发送文件数据线程的一步：没有正在传输的文件时开始下一个排队的下载，按接收速率请求下一块数据。
+        /// 返回是否空闲。
+        /// </summary>
+        public bool RequestNextFileData()
+        {
+            ClientFileTask task;
+            lock (fileTasks)
+            {
+                if (ActiveFileId == -1)
+                {
+                    if (pendingDownloads.Count == 0)
+                    {
+                        return true;
+                    }
+                    task = pendingDownloads[0];
+                    pendingDownloads.RemoveAt(0);
+                    Directory.CreateDirectory(Path.GetDirectoryName(task.CFTInfo.FilePath));
+                    ActiveFS = new FileStream(task.CFTInfo.FilePath, FileMode.Create, FileAccess.Write);
+                    ActiveFileId = task.CFTInfo.FileId;
+                    task.CFTInfo.CurrentPosition = 0;
+                    task.CFTInfo.Status = FileTaskStatus.Transfering;
+                    awaitingData = false;
+                    lock (TransferingTasks)
+                    {
+                        TransferingTasks.Add(task);
+                    }
+                }
+                else if (awaitingData)
+                {
+                    return true;
+                }
+                task = GetFileTaskByFileId(ActiveFileId);
+                // 接收速率(Kb/s)限制每秒请求的字节数，0为不限速
+                if (config.RecvRate > 0 && (DateTime.Now - blockRequestTime).TotalMilliseconds < FILE_BLOCK_SIZE * 8.0 / config.RecvRate)
+                {
+                    return true;
+                }
+                awaitingData = true;
+                blockRequestTime = DateTime.Now;
+            }
+            sendToISCP(IscpMessage.Build("FileDataReq", "FileId", task.CFTInfo.FileId, "Offset", task.CFTInfo.CurrentPosition, "Length", FILE_BLOCK_SIZE));
+            return false;
+        }
+
+        /// <summary>
+        /// 主站发来的文件数据：写入文件，最后一块时文件取主站的时间，任务完成
+        /// </summary>
+        public void OnFileData(XmlElement _data)
+        {
+            ClientFileTask task;
+            lock (fileTasks)
+            {
+                task = GetFileTaskByFileId(int.Parse(_data.GetAttribute("FileId")));
+                if (task == null || task.CFTInfo.FileId != ActiveFileId)
+                {
+                    return;
+                }
+                byte[] bytes = Convert.FromBase64String(_data.GetAttribute("Data"));
+                ActiveFS.Position = long.Parse(_data.GetAttribute("Offset"));
+                ActiveFS.Write(bytes, 0, bytes.Length);
+                task.CFTInfo.CurrentPosition = ActiveFS.Position;
+                awaitingData = false;
+                if (_data.GetAttribute("Last") != "true")
+                {
+                    return;
+                }
+                endActiveTask(task, FileTaskStatus.TransferHasFinished);
+                File.SetLastWriteTime(task.CFTInfo.FilePath, task.CFTInfo.FileTime);
+                lock (FinishTargetFile)
+                {
+                    FinishTargetFile.Add(task);
+                }
+            }
+            Logger.PublishMsg(LogLevel.Info, true, "文件" + task.CFTInfo.FileName + "下载完成");
+            UIInterface.FileOk(task.CFTInfo.FileId);
+            if (task.CFTInfo.FileName.Equals(AUTHLIST_FILE_NAME, StringComparison.OrdinalIgnoreCase))
+            {
+                CtlInterface.DownloadAuthListFileOK();
+            }
+            else if (task.CFTInfo.FileName.Equals(USERCONFIG_FILE_NAME, StringComparison.OrdinalIgnoreCase))
+            {
+                CtlInterface.DownloadConfigFileOK();
+            }
+        }
+
+        private void endActiveTask(ClientFileTask _task, FileTaskStatus _status)
+        {
+            if (ActiveFS != null)
+            {
+                ActiveFS.Close();
+                ActiveFS = null;
+            }
+            ActiveFileId = -1;
+            awaitingData = false;
+            if (_task != null)
+            {
+                _task.CFTInfo.Status = _status;
+                lock (TransferingTasks)
+                {
+                    TransferingTasks.Remove(_task);
+                }
+            }
         }
     }
 }

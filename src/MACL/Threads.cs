@@ -4,6 +4,7 @@ using System.Xml;
 using MISAREN.Log;
 using MISAREN.DCOM.Business.XMLMessageHandling;
 using MISAREN.DCOM.Common;
+using MISAREN.DCOM.FileTranTask;
 using MISAREN.DCOM.WanM;
 
 namespace MISAREN.DCOM.MACL
@@ -58,6 +59,15 @@ namespace MISAREN.DCOM.MACL
                             IscpLogin.GetInstance().UiInterface.OnSystemUpdate(element.GetAttribute("Main"), element.GetAttribute("Update"));
                         }));
                         break;
+                    case "FileNotice":
+                        FileTaskManager.GetInstance().OnFileNotice(element);
+                        break;
+                    case "FileData":
+                        FileTaskManager.GetInstance().OnFileData(element);
+                        break;
+                    case "FileReqResult":
+                        GlobalBuffer.GetInstance().Logger.PublishMsg(LogLevel.Error, true, "向ISCP主站要文件" + element.GetAttribute("Name") + "失败，原因:" + element.GetAttribute("Reason"));
+                        break;
                     default:
                         publish(LogLevel.Warning, "未处理的报文:" + element.Name);
                         break;
@@ -107,7 +117,11 @@ namespace MISAREN.DCOM.MACL
 
         public static void StartThread()
         {
-            worker.Start(delegate { return true; }, delegate (LogLevel _level, string _msg)
+            worker.Start(delegate
+            {
+                worker.RunningPosition = "请求文件数据";
+                return FileTaskManager.GetInstance().RequestNextFileData();
+            }, delegate (LogLevel _level, string _msg)
             {
                 RealPublicMessageDgt handler = RealPublicMessageEvent;
                 if (handler != null) handler(_level, _msg);

@@ -22,8 +22,29 @@ namespace MISAREN.DCOM.ISTUserManagement
     {
         public static CTLInterface CtlInterface;
 
+        /// <summary>
+        /// 终端权限表：终端用户名到密码，来自主站下发的AuthList.dat("用户名=密码"每行一个)
+        /// </summary>
+        public static Dictionary<string, string> AuthList = new Dictionary<string, string>();
+
+        /// <summary>
+        /// 从当天收到的AuthList.dat重新读取终端权限表
+        /// </summary>
         public static void UpdateAuthList()
         {
+            ConfigInfoXML config = ConfigInfoXML.GetInstance();
+            string file = Path.Combine(Path.Combine(config.BizFileBaseDir, DateTime.Today.ToString(config.DateTimeFormatShortDate)), FileTaskManager.AUTHLIST_FILE_NAME);
+            Dictionary<string, string> list = new Dictionary<string, string>();
+            foreach (string line in File.ReadAllLines(file))
+            {
+                int eq = line.IndexOf('=');
+                if (eq > 0)
+                {
+                    list[line.Substring(0, eq).Trim()] = line.Substring(eq + 1).Trim();
+                }
+            }
+            AuthList = list;
+            GlobalBuffer.GetInstance().Logger.PublishMsg(LogLevel.Info, true, "D-COM终端权限更新完成，共" + list.Count + "个终端");
         }
 
         public static void UpdateConfigFile()

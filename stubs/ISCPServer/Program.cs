@@ -130,6 +130,15 @@ namespace ISCPServer
                 case "Log":
                     Console.WriteLine("LOG " + _session.User + ": " + _request.GetAttribute("Text"));
                     break;
+                case "FileDataReq":
+                    fileData(_session, _request);
+                    break;
+                case "FileStop":
+                    Console.WriteLine("FILESTOP " + _request.GetAttribute("FileId"));
+                    break;
+                case "FileReq":
+                    fileReq(_session, _request);
+                    break;
                 default:
                     Console.WriteLine("UNKNOWN " + _request.Name);
                     break;
@@ -163,6 +172,58 @@ namespace ISCPServer
             {
                 send(_session, build("SystemUpdate", "Main", "DCOM.exe", "Update", update));
             }
+            foreach (string file in Directory.GetFiles(filesDir))
+            {
+                if (Path.GetFileName(file) != "types.txt") notice(_session, file, DateTime.Today);
+            }
+        }
+
+        /// <summary>A FileNotice for a file, its type from types.txt (DATA when it is not named there).</summary>
+        private static void notice(Session _session, string _file, DateTime _date)
+        {
+            string type;
+            if (!readPairs(Path.Combine(filesDir, "types.txt")).TryGetValue(Path.GetFileName(_file), out type)) type = "DATA";
+            int id = Interlocked.Increment(ref nextFileId);
+            lock (_session.Files) _session.Files[id] = _file;
+            FileInfo info = new FileInfo(_file);
+            send(_session, build("FileNotice", "FileId", id, "Name", info.Name, "Length", info.Length,
+                "Time", info.LastWriteTime.ToString("yyyy-MM-dd HH:mm:ss"), "Type", type, "Date", _date.ToString("yyyy-MM-dd")));
+        }
+
+        private static void fileData(Session _session, XmlElement _request)
+        {
+            string file;
+            lock (_session.Files) file = _session.Files[int.Parse(_request.GetAttribute("FileId"))];
+            long offset = long.Parse(_request.GetAttribute("Offset"));
+            byte[] buffer = new byte[int.Parse(_request.GetAttribute("Length"))];
+            int read;
+            long length;
+            using (FileStream stream = File.OpenRead(file))
+            {
+                stream.Position = offset;
+                read = stream.Read(buffer, 0, buffer.Length);
+                length = stream.Length;
+            }
+            send(_session, build("FileData", "FileId", _request.GetAttribute("FileId"), "Offset", offset,
+                "Last", offset + read >= length ? "true" : "false", "Data", Convert.ToBase64String(buffer, 0, read)));
+        }
+
+        /// <summary>
+        /// A file asked for by name: one of an earlier date from its date folder, USERCONFIG.ZIP from
+        /// the uploads, any other from the files folder.
+        /// </summary>
+        private static void fileReq(Session _session, XmlElement _request)
+        {
+            string name = Path.GetFileName(_request.GetAttribute("Name"));
+            string date = _request.GetAttribute("Date");
+            string file = date.Length > 0 ? Path.Combine(Path.Combine(filesDir, date), name)
+                : name == "USERCONFIG.ZIP" ? Path.Combine(uploadDir, name) : Path.Combine(filesDir, name);
+            if (!File.Exists(file))
+            {
+                send(_session, build("FileReqResult", "Name", name, "Result", "Fail", "Reason", "没有该文件"));
+                return;
+            }
+            notice(_session, file, date.Length > 0 ? DateTime.ParseExact(date, "yyyy-MM-dd", CultureInfo.InvariantCulture) : DateTime.Today);
         }
     }
 }
