@@ -105,7 +105,8 @@ namespace MISAREN.DCOM.FileTranTask
         {
             lock (fileTasks)
             {
-                return fileTasks.Find(delegate (ClientFileTask task) { return task.CFTInfo.FileId == _fileId; });
+                // the newest task of that number: a task of an earlier session may carry the same number
+                return fileTasks.FindLast(delegate (ClientFileTask task) { return task.CFTInfo.FileId == _fileId; });
             }
         }
 
