@@ -179,6 +179,8 @@ namespace DCOM.Tests
 
         private static frmDCOM form;
         public static int InitResult;
+        /// <summary>The file grid's first column right after the start, before any test adds files.</summary>
+        public static string[] InitialFileRows;
 
         public static frmDCOM Form
         {
@@ -194,6 +196,7 @@ namespace DCOM.Tests
                             ctlDCOM.GetInstance().LoadConfig();
                             form = new frmDCOM(ctlDCOM.GetInstance());
                             InitResult = form.InitialDCOMForm();
+                            InitialFileRows = Ui.Field<NoMouseWheelGrid>(form, "c1fgFileTask").Rows.Skip(1).Select(r => (string)r[0]).ToArray();
                             // the window is not shown, so that it takes no keyboard focus from the
                             // gateways that tests start as processes; the handles of it and its
                             // controls are made, so that other threads' calls are marshalled to it

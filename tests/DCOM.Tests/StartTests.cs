@@ -84,8 +84,7 @@ namespace DCOM.Tests
             Thread.Sleep(1500);
             string[] statRows = Ui.Run(() => ((NoMouseWheelGrid)Ui.Field(form, "c1fgInstGroup")).Rows.Skip(1).Select(r => r[0] + "|" + r[2]).ToArray());
             Assert.Equal(new[] { "资金划拨|0", "00分组(系统分组)|0", "XML接口|0", "DCOM终端|0", "XMLUSER1|未连接" }, statRows);
-            string[] fileRows = Ui.Run(() => ((NoMouseWheelGrid)Ui.Field(form, "c1fgFileTask")).Rows.Skip(1).Select(r => (string)r[0]).ToArray());
-            Assert.Equal(new[] { "结算公司文件", "目前没有文件" }, fileRows);
+            Assert.Equal(new[] { "结算公司文件", "目前没有文件" }, Gateway.InitialFileRows);
             string[] messages = Ui.Run(() => ((ListView)Ui.Field(form, "listViewMessage")).Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text).ToArray());
             Assert.Contains("欢迎使用D-COM通信网关,程序版本日期是20180315", messages);
         }
