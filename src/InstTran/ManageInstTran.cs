@@ -1,19 +1,45 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using MISAREN.DCOM.ControlerInterface;
 using MISAREN.DCOM.Entity;
 
 namespace MISAREN.DCOM.InstTran
 {
     /// <summary>
-    /// XML流接口的指令(上行)或应答(下行)记录文件的计数
+    /// XML流接口的报文(上行)或应答(下行)记录文件：每条记录一行；RecNum为文件中的记录数，
+    /// 其余为本次运行的计数
     /// </summary>
     public class ISFFile
     {
+        private string path;
         public ulong RecNum;
         public long SentRecNum;
         public ulong OKRecNum;
         public ulong BadRecNum;
+
+        /// <summary>
+        /// 打开(没有时建立)记录文件，记录数从文件读取
+        /// </summary>
+        public void Open(string _path)
+        {
+            path = _path;
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            if (!File.Exists(path))
+            {
+                File.WriteAllText(path, "");
+            }
+            RecNum = (ulong)File.ReadAllLines(path).Length;
+        }
+
+        public void Record(string _line)
+        {
+            lock (this)
+            {
+                File.AppendAllText(path, _line.Replace("\n", " ") + "\n");
+                RecNum++;
+            }
+        }
     }
 
     /// <summary>
@@ -46,8 +72,14 @@ namespace MISAREN.DCOM.InstTran
         {
         }
 
+        /// <summary>
+        /// 打开当天的XML流上行、下行记录文件
+        /// </summary>
         public void InitialISFDatabase()
         {
+            string day = DateTime.Today.ToString("yyyyMMdd");
+            XMLSXISF_File.Open(Path.Combine("isf", "XMLSX" + day + ".isf"));
+            XMLXXISF_File.Open(Path.Combine("isf", "XMLXX" + day + ".isf"));
         }
 
         public void AutoBackupDBF()

@@ -65,6 +65,9 @@ namespace MISAREN.DCOM.MACL
                     case "FileData":
                         FileTaskManager.GetInstance().OnFileData(element);
                         break;
+                    case "XmlMsgResult":
+                        MISAREN.DCOM.XMLStreamUI.XMLStreamServer.GetInstance().OnXmlMsgResult(element);
+                        break;
                     case "FileReqResult":
                         GlobalBuffer.GetInstance().Logger.PublishMsg(LogLevel.Error, true, "向ISCP主站要文件" + element.GetAttribute("Name") + "失败，原因:" + element.GetAttribute("Reason"));
                         break;

@@ -12,6 +12,11 @@ using MISAREN.DCOM.ControlerInterface;
 using MISAREN.DCOM.Entity;
 using MISAREN.DCOM.FileTranTask;
 using MISAREN.DCOM.MACL;
+using System.Xml;
+using MISAREN.DCOM.Business.XMLMessageHandling;
+using MISAREN.DCOM.Entity.XMLStreamUI;
+using MISAREN.DCOM.InstTran;
+using MISAREN.DCOM.WanM;
 
 namespace MISAREN.DCOM.ISTUserManagement
 {
@@ -68,11 +73,23 @@ namespace MISAREN.DCOM.ISTUserManagement
 namespace MISAREN.DCOM.XMLStreamUI
 {
     /// <summary>
-    /// XML流服务：本地XML用户经它与ISCP主站交换XML报文
+    /// XML流服务：本地XML用户经它与ISCP主站交换XML报文。用户连上后第一行为"LOGIN 用户名 密码"，
+    /// 网关回答"OK"或"FAIL 原因"(并断开)；之后每行一个XML报文，网关每行回答一个XML报文。
     /// </summary>
     public class XMLStreamServer
     {
+        private class Session
+        {
+            public string User;
+            public TcpClient Client;
+            public StreamWriter Writer;
+        }
+
         private static XMLStreamServer instance;
+        private TcpListener listener;
+        private readonly List<Session> sessions = new List<Session>();
+        private readonly Dictionary<int, Session> waitingAnswers = new Dictionary<int, Session>();
+        private int nextMessageId;
 
         /// <summary>
         /// 已登录XML用户的会话计数，按用户名索引
@@ -93,16 +110,207 @@ namespace MISAREN.DCOM.XMLStreamUI
             return instance;
         }
 
+        private static ILog logger
+        {
+            get { return GlobalBuffer.GetInstance().Logger; }
+        }
+
         public void Start()
         {
+            TcpListener current = new TcpListener(IPAddress.Loopback, ConfigInfoXML.GetInstance().XMLStreamPort);
+            current.Start();
+            listener = current;
+            Thread thread = new Thread(delegate ()
+            {
+                try
+                {
+                    while (true)
+                    {
+                        TcpClient client = current.AcceptTcpClient();
+                        Thread serve = new Thread(delegate () { serveClient(client); });
+                        serve.IsBackground = true;
+                        serve.Start();
+                    }
+                }
+                catch (SocketException)
+                {
+                    // Quit停止了监听
+                }
+            });
+            thread.IsBackground = true;
+            thread.Start();
         }
 
         public void Quit()
         {
+            if (listener != null)
+            {
+                listener.Stop();
+                listener = null;
+            }
+            KickOutAllUser();
         }
 
+        /// <summary>
+        /// 断开所有XML用户
+        /// </summary>
         public void KickOutAllUser()
         {
+            List<Session> all;
+            lock (sessions)
+            {
+                all = new List<Session>(sessions);
+            }
+            foreach (Session session in all)
+            {
+                session.Client.Close();
+            }
+        }
+
+        private static EtyXMLSTRMUIUser findUser(string _name)
+        {
+            return ConfigInfoXML.GetInstance().Get_XMLSTRMUIUserInfo().Find(delegate (EtyXMLSTRMUIUser user) { return user.UserName == _name; });
+        }
+
+        private void serveClient(TcpClient _client)
+        {
+            Session session = new Session { Client = _client };
+            try
+            {
+                StreamReader reader = new StreamReader(_client.GetStream(), new UTF8Encoding(false));
+                session.Writer = new StreamWriter(_client.GetStream(), new UTF8Encoding(false)) { AutoFlush = true, NewLine = "\n" };
+                string[] login = (reader.ReadLine() ?? "").Split(' ');
+                EtyXMLSTRMUIUser user = login.Length == 3 && login[0] == "LOGIN" ? findUser(login[1]) : null;
+                if (user == null || user.Password != login[2])
+                {
+                    session.Writer.WriteLine("FAIL 用户名或密码错误");
+                    logger.PublishMsg(LogLevel.Warning, true, "XML流用户登录失败:" + (login.Length > 1 ? login[1] : ""));
+                    return;
+                }
+                session.User = user.UserName;
+                lock (sessions)
+                {
+                    sessions.Add(session);
+                    UserSessDataSet[user.UserName] = new EtyUserSessionData();
+                }
+                session.Writer.WriteLine("OK");
+                logger.PublishMsg(LogLevel.Info, true, "XML流用户" + user.UserName + "登录");
+                string line;
+                while ((line = reader.ReadLine()) != null)
+                {
+                    onUserMessage(session, line);
+                }
+            }
+            catch (IOException)
+            {
+                // 连接断开
+            }
+            catch (ObjectDisposedException)
+            {
+                // 连接被关闭
+            }
+            finally
+            {
+                _client.Close();
+                if (session.User != null)
+                {
+                    lock (sessions)
+                    {
+                        sessions.Remove(session);
+                        UserSessDataSet.Remove(session.User);
+                    }
+                    logger.PublishMsg(LogLevel.Info, true, "XML流用户" + session.User + "断开");
+                }
+            }
+        }
+
+        /// <summary>
+        /// 用户的一个报文：记入上行记录文件，转发主站；未与主站连接时回答错误，记为失败
+        /// </summary>
+        private void onUserMessage(Session _session, string _message)
+        {
+            ManageInstTran inst = ManageInstTran.GetInstance();
+            if (ConfigInfoXML.GetInstance().IsLogXMLData)
+            {
+                logger.PublishMsg(LogLevel.Debug, "XML流数据(" + _session.User + "→ISCP):" + _message);
+            }
+            inst.XMLSXISF_File.Record(_session.User + "\t" + _message);
+            int id = Interlocked.Increment(ref nextMessageId);
+            bool sent = false;
+            if (GlobalBuffer.GetInstance().CommStatus == COMMSTATUS.Connected)
+            {
+                lock (waitingAnswers)
+                {
+                    waitingAnswers[id] = _session;
+                }
+                // 先计数，应答可能在发送返回前就到了
+                inst.XMLSXISF_File.SentRecNum++;
+                UserSessDataSet[_session.User].SentToISCPCount++;
+                try
+                {
+                    WanMCommProxy.GetInstance().Send(IscpMessage.Build("XmlMsg", "Id", id, "User", _session.User, "Body", _message));
+                    sent = true;
+                }
+                catch (IOException)
+                {
+                    inst.XMLSXISF_File.SentRecNum--;
+                    UserSessDataSet[_session.User].SentToISCPCount--;
+                }
+            }
+            if (!sent)
+            {
+                lock (waitingAnswers)
+                {
+                    waitingAnswers.Remove(id);
+                }
+                inst.XMLSXISF_File.BadRecNum++;
+                _session.Writer.WriteLine(IscpMessage.Build("XmlMsgResult", "Result", "Fail", "Reason", "未与ISCP主站连接"));
+            }
+        }
+
+        /// <summary>
+        /// 主站对XML报文的应答：记入下行记录文件，返回给发出该报文的用户
+        /// </summary>
+        public void OnXmlMsgResult(XmlElement _result)
+        {
+            Session session;
+            int id = int.Parse(_result.GetAttribute("Id"));
+            lock (waitingAnswers)
+            {
+                if (!waitingAnswers.TryGetValue(id, out session))
+                {
+                    return;
+                }
+                waitingAnswers.Remove(id);
+            }
+            ManageInstTran inst = ManageInstTran.GetInstance();
+            if (_result.GetAttribute("Result") == "OK")
+            {
+                inst.XMLSXISF_File.OKRecNum++;
+            }
+            else
+            {
+                inst.XMLSXISF_File.BadRecNum++;
+            }
+            string answer = _result.OuterXml;
+            inst.XMLXXISF_File.Record(session.User + "\t" + answer);
+            if (ConfigInfoXML.GetInstance().IsLogXMLData)
+            {
+                logger.PublishMsg(LogLevel.Debug, "XML流数据(ISCP→" + session.User + "):" + answer);
+            }
+            try
+            {
+                UserSessDataSet[session.User].SentToUserCount++;
+                session.Writer.WriteLine(answer);
+            }
+            catch (IOException)
+            {
+                // 用户已断开
+            }
+            catch (KeyNotFoundException)
+            {
+                // 用户已断开
+            }
         }
     }
 }

@@ -139,6 +139,9 @@ namespace ISCPServer
                 case "FileReq":
                     fileReq(_session, _request);
                     break;
+                case "XmlMsg":
+                    xmlMsg(_session, _request);
+                    break;
                 default:
                     Console.WriteLine("UNKNOWN " + _request.Name);
                     break;
@@ -176,6 +179,23 @@ namespace ISCPServer
             {
                 if (Path.GetFileName(file) != "types.txt") notice(_session, file, DateTime.Today);
             }
+        }
+
+        /// <summary>Answers an XML message from its content: its root name and number of children, or a refusal.</summary>
+        private static void xmlMsg(Session _session, XmlElement _request)
+        {
+            XmlDocument body = new XmlDocument();
+            try
+            {
+                body.LoadXml(_request.GetAttribute("Body"));
+            }
+            catch (XmlException ex)
+            {
+                send(_session, build("XmlMsgResult", "Id", _request.GetAttribute("Id"), "Result", "Fail", "Reason", "报文格式错误:" + ex.Message));
+                return;
+            }
+            send(_session, build("XmlMsgResult", "Id", _request.GetAttribute("Id"), "Result", "OK",
+                "Body", build("Reply", "To", body.DocumentElement.Name, "Items", body.DocumentElement.ChildNodes.Count)));
         }
 
         /// <summary>A FileNotice for a file, its type from types.txt (DATA when it is not named there).</summary>
