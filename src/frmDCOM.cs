@@ -946,9 +946,9 @@ namespace MISAREN.DCOM
             {
                 // 取两个时间差
                 _deadTime = _now - _kvp.Value.LastOnline;
-                // A connection whose last heartbeat is 30000 seconds or more before _now counts as
-                // expired and is removed below.
-                if (_deadTime.TotalSeconds >= 30000)
+                // A connection whose last heartbeat is 30000 milliseconds or more before _now
+                // counts as expired and is removed below.
+                if (_deadTime.TotalMilliseconds >= 30000)
                 {
                     _expireUsers.Add(_kvp.Key);
                 }

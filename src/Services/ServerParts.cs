@@ -17,6 +17,7 @@ using MISAREN.DCOM.Business.XMLMessageHandling;
 using MISAREN.DCOM.Entity.XMLStreamUI;
 using MISAREN.DCOM.InstTran;
 using MISAREN.DCOM.WanM;
+using MISAREN.DCOM.ISTUserManagement;
 
 namespace MISAREN.DCOM.ISTUserManagement
 {
@@ -392,5 +393,98 @@ namespace MISAREN.DCOM.Remoting
     {
         public static CTLInterface CtlInterface;
         public static IWorkerEvt WorkerEvt;
+
+        /// <summary>
+        /// 单例服务对象一直有效
+        /// </summary>
+        public override object InitializeLifetimeService()
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// 终端登录：用户名和密码须在终端权限表中
+        /// </summary>
+        public bool Login(string _user, string _password, string _machineIP)
+        {
+            string password;
+            if (!ISTUserCfg.AuthList.TryGetValue(_user, out password) || password != _password)
+            {
+                WorkerEvt.NewMessage(LogLevel.Warning, "终端" + _user + "(机器IP:" + _machineIP + ")登录被拒绝");
+                return false;
+            }
+            EtyISTUserInfo info = new EtyISTUserInfo { MachineIP = _machineIP, LastOnline = DateTime.Now };
+            info.UserBaseInfo.name = _user;
+            lock (GlobalBuffer.GetInstance().ISTUserLogin)
+            {
+                GlobalBuffer.GetInstance().ISTUserLogin[_user] = info;
+            }
+            WorkerEvt.NewMessage(LogLevel.Info, "终端" + _user + "(机器IP:" + _machineIP + ")登录");
+            return true;
+        }
+
+        /// <summary>
+        /// 终端心跳，已不在线时返回false
+        /// </summary>
+        public bool Heartbeat(string _user)
+        {
+            EtyISTUserInfo info;
+            lock (GlobalBuffer.GetInstance().ISTUserLogin)
+            {
+                if (!GlobalBuffer.GetInstance().ISTUserLogin.TryGetValue(_user, out info))
+                {
+                    return false;
+                }
+                info.LastOnline = DateTime.Now;
+            }
+            return true;
+        }
+
+        public void Logout(string _user)
+        {
+            lock (GlobalBuffer.GetInstance().ISTUserLogin)
+            {
+                GlobalBuffer.GetInstance().ISTUserLogin.Remove(_user);
+            }
+            WorkerEvt.NewMessage(LogLevel.Info, "终端" + _user + "退出");
+        }
+
+        public RSERV_ERR_TYPE GetBizFileList(DateTime _date, out Dictionary<string, ISCPFileInfo> _fileInfo)
+        {
+            return CtlInterface.GetBizFileList(_date, out _fileInfo);
+        }
+
+        public RSERV_ERR_TYPE DownloadOutdatedFile(DateTime _date, string _fileFullName, int _fileID)
+        {
+            return CtlInterface.DownloadOutdatedFile(_date, _fileFullName, _fileID);
+        }
+
+        public RSERV_ERR_TYPE SnapshotFileStatusInfo(out Dictionary<int, ISCPFileInfo> _fileStatusInfos)
+        {
+            return CtlInterface.SnapshotFileStatusInfo(out _fileStatusInfos);
+        }
+
+        public int GetFileTransPercent(int _fileID)
+        {
+            return CtlInterface.GetFileTransPercent(_fileID);
+        }
+
+        public RSERV_ERR_TYPE DownloadManualDnldTypeFile(int _fileID)
+        {
+            return CtlInterface.DownloadManualDnldTypeFile(_fileID);
+        }
+
+        public string GetLSNum(DCOM_DB_TYPE _dbType)
+        {
+            return CtlInterface.GetLSNum(_dbType);
+        }
+
+        /// <summary>
+        /// 终端的一行日志上传到主站
+        /// </summary>
+        public void UploadLogToISCP(string _user, string _text)
+        {
+            CtlInterface.UploadLogToISCP("{0}:{1}", _user, _text);
+        }
     }
 }
