@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.IO.Compression;
+using System.Threading;
 using System.Xml;
 using MISAREN.Log;
 using MISAREN.DCOM.Business.XMLMessageHandling;
@@ -226,9 +228,95 @@ namespace MISAREN.DCOM.FileTranTask
             return true;
         }
 
+        /// <summary>
+        /// 把终端配置目录打包为USERCONFIG.ZIP，作为上传任务排队上传到主站。未与主站连接时返回false。
+        /// </summary>
         public bool doSendUserConfigToISCP()
         {
-            return false;
+            if (GlobalBuffer.GetInstance().CommStatus != COMMSTATUS.Connected)
+            {
+                return false;
+            }
+            try
+            {
+                string zip = Path.Combine(Path.GetTempPath(), "dcom-upload-" + Guid.NewGuid().ToString("N"), USERCONFIG_FILE_NAME);
+                Directory.CreateDirectory(Path.GetDirectoryName(zip));
+                Directory.CreateDirectory(config.UserConfigDir);
+                ZipFile.CreateFromDirectory(config.UserConfigDir, zip);
+                ClientFileTask task = new ClientFileTask();
+                task.CFTInfo.FileId = Interlocked.Decrement(ref nextUploadId);
+                task.CFTInfo.FileName = USERCONFIG_FILE_NAME;
+                task.CFTInfo.FilePath = zip;
+                task.CFTInfo.FileLength = new FileInfo(zip).Length;
+                task.CFTInfo.FileTime = DateTime.Now;
+                task.CFTInfo.GroupTitle = "上传文件";
+                task.CFTInfo.Side = "上传";
+                task.CFTInfo.IsDownload = false;
+                lock (fileTasks)
+                {
+                    fileTasks.Add(task);
+                    pendingDownloads.Add(task);
+                }
+                UIInterface.OnAddedOneFileTask(task);
+                return true;
+            }
+            catch (IOException ex)
+            {
+                Logger.PublishMsg(LogLevel.Error, true, "打包终端配置文件失败，原因:" + ex.Message);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// 上传任务的编号从-1001往下，不与主站的文件编号和表示没有传输的-1重复
+        /// </summary>
+        private int nextUploadId = -1000;
+
+        /// <summary>
+        /// 发送文件数据线程的一步(上传)：发送下一块数据，最后发送上传结束请求
+        /// </summary>
+        private bool sendNextUploadData(ClientFileTask _task)
+        {
+            byte[] buffer = new byte[FILE_BLOCK_SIZE];
+            long offset = ActiveFS.Position;
+            int read = ActiveFS.Read(buffer, 0, buffer.Length);
+            if (read > 0)
+            {
+                sendToISCP(IscpMessage.Build("UploadData", "FileId", _task.CFTInfo.FileId, "Offset", offset, "Data", Convert.ToBase64String(buffer, 0, read)));
+                _task.CFTInfo.CurrentPosition = offset + read;
+                return false;
+            }
+            if (!(bool)_task.CFTInfo.HasSentUpldFileOKReq && sendToISCP(IscpMessage.Build("UploadEnd", "FileId", _task.CFTInfo.FileId)))
+            {
+                _task.CFTInfo.HasSentUpldFileOKReq = true;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// 主站对上传的应答
+        /// </summary>
+        public void OnUploadResult(XmlElement _result)
+        {
+            ClientFileTask task;
+            bool ok = _result.GetAttribute("Result") == "OK";
+            lock (fileTasks)
+            {
+                task = GetFileTaskByFileId(int.Parse(_result.GetAttribute("FileId")));
+                if (task == null || task.CFTInfo.FileId != ActiveFileId)
+                {
+                    return;
+                }
+                endActiveTask(task, ok ? FileTaskStatus.TransferHasFinished : FileTaskStatus.TransferError);
+            }
+            if (ok)
+            {
+                Logger.PublishMsg(LogLevel.Info, true, "文件" + task.CFTInfo.FileName + "上传完成");
+            }
+            else
+            {
+                Logger.PublishMsg(LogLevel.Error, true, "文件" + task.CFTInfo.FileName + "上传失败，原因:" + _result.GetAttribute("Reason"));
+            }
         }
 
         public const string USERCONFIG_FILE_NAME = "USERCONFIG.ZIP";
@@ -321,7 +409,7 @@ namespace MISAREN.DCOM.FileTranTask
                     task = pendingDownloads[0];
                     pendingDownloads.RemoveAt(0);
                     Directory.CreateDirectory(Path.GetDirectoryName(task.CFTInfo.FilePath));
-                    ActiveFS = new FileStream(task.CFTInfo.FilePath, FileMode.Create, FileAccess.Write);
+                    ActiveFS = task.CFTInfo.IsDownload ? new FileStream(task.CFTInfo.FilePath, FileMode.Create, FileAccess.Write) : File.OpenRead(task.CFTInfo.FilePath);
                     ActiveFileId = task.CFTInfo.FileId;
                     task.CFTInfo.CurrentPosition = 0;
                     task.CFTInfo.Status = FileTaskStatus.Transfering;
@@ -330,12 +418,20 @@ namespace MISAREN.DCOM.FileTranTask
                     {
                         TransferingTasks.Add(task);
                     }
+                    if (!task.CFTInfo.IsDownload)
+                    {
+                        sendToISCP(IscpMessage.Build("UploadBegin", "FileId", task.CFTInfo.FileId, "Name", task.CFTInfo.FileName, "Length", task.CFTInfo.FileLength));
+                    }
+                }
+                task = GetFileTaskByFileId(ActiveFileId);
+                if (!task.CFTInfo.IsDownload)
+                {
+                    return sendNextUploadData(task);
                 }
                 else if (awaitingData)
                 {
                     return true;
                 }
-                task = GetFileTaskByFileId(ActiveFileId);
                 // 接收速率(Kb/s)限制每秒请求的字节数，0为不限速
                 if (config.RecvRate > 0 && (DateTime.Now - blockRequestTime).TotalMilliseconds < FILE_BLOCK_SIZE * 8.0 / config.RecvRate)
                 {

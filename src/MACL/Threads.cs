@@ -65,6 +65,9 @@ namespace MISAREN.DCOM.MACL
                     case "FileData":
                         FileTaskManager.GetInstance().OnFileData(element);
                         break;
+                    case "UploadResult":
+                        FileTaskManager.GetInstance().OnUploadResult(element);
+                        break;
                     case "XmlMsgResult":
                         MISAREN.DCOM.XMLStreamUI.XMLStreamServer.GetInstance().OnXmlMsgResult(element);
                         break;

@@ -53,8 +53,19 @@ namespace MISAREN.DCOM.ISTUserManagement
             GlobalBuffer.GetInstance().Logger.PublishMsg(LogLevel.Info, true, "D-COM终端权限更新完成，共" + list.Count + "个终端");
         }
 
+        /// <summary>
+        /// 用当天收到的USERCONFIG.ZIP替换终端配置目录的内容
+        /// </summary>
         public static void UpdateConfigFile()
         {
+            ConfigInfoXML config = ConfigInfoXML.GetInstance();
+            string zip = Path.Combine(Path.Combine(config.BizFileBaseDir, DateTime.Today.ToString(config.DateTimeFormatShortDate)), FileTaskManager.USERCONFIG_FILE_NAME);
+            if (Directory.Exists(config.UserConfigDir))
+            {
+                Directory.Delete(config.UserConfigDir, true);
+            }
+            System.IO.Compression.ZipFile.ExtractToDirectory(zip, config.UserConfigDir);
+            GlobalBuffer.GetInstance().Logger.PublishMsg(LogLevel.Info, true, "网关上的终端用户配置文件已更新");
         }
 
         public const string EKEY_CFG_FILE_NAME = "EKey.cfg";

@@ -142,6 +142,20 @@ namespace ISCPServer
                 case "XmlMsg":
                     xmlMsg(_session, _request);
                     break;
+                case "UploadBegin":
+                    int id = int.Parse(_request.GetAttribute("FileId"));
+                    _session.UploadNames[id] = Path.GetFileName(_request.GetAttribute("Name"));
+                    _session.Uploads[id] = new FileStream(Path.Combine(uploadDir, _session.UploadNames[id] + ".part"), FileMode.Create);
+                    break;
+                case "UploadData":
+                    FileStream part = _session.Uploads[int.Parse(_request.GetAttribute("FileId"))];
+                    byte[] data = Convert.FromBase64String(_request.GetAttribute("Data"));
+                    part.Position = long.Parse(_request.GetAttribute("Offset"));
+                    part.Write(data, 0, data.Length);
+                    break;
+                case "UploadEnd":
+                    uploadEnd(_session, int.Parse(_request.GetAttribute("FileId")));
+                    break;
                 default:
                     Console.WriteLine("UNKNOWN " + _request.Name);
                     break;
@@ -179,6 +193,19 @@ namespace ISCPServer
             {
                 if (Path.GetFileName(file) != "types.txt") notice(_session, file, DateTime.Today);
             }
+        }
+
+        /// <summary>Stores a finished upload under its name in the upload folder and answers it.</summary>
+        private static void uploadEnd(Session _session, int _id)
+        {
+            string name = _session.UploadNames[_id];
+            long length = _session.Uploads[_id].Length;
+            _session.Uploads[_id].Close();
+            string target = Path.Combine(uploadDir, name);
+            File.Delete(target);
+            File.Move(target + ".part", target);
+            Console.WriteLine("UPLOADED " + name + " " + length);
+            send(_session, build("UploadResult", "FileId", _id, "Result", "OK"));
         }
 
         /// <summary>Answers an XML message from its content: its root name and number of children, or a refusal.</summary>
