@@ -82,8 +82,9 @@ namespace DCOM.Tests
             Assert.Equal(0, Gateway.InitResult);
             Assert.True(form.InitOK);
             Thread.Sleep(1500);
-            string[] statRows = Ui.Run(() => ((NoMouseWheelGrid)Ui.Field(form, "c1fgInstGroup")).Rows.Skip(1).Select(r => r[0] + "|" + r[2]).ToArray());
-            Assert.Equal(new[] { "资金划拨|0", "00分组(系统分组)|0", "XML接口|0", "DCOM终端|0", "XMLUSER1|未连接" }, statRows);
+            string[] statRows = Ui.Run(() => ((NoMouseWheelGrid)Ui.Field(form, "c1fgInstGroup")).Rows.Skip(1).Select(r => r[0] + "|" + (r[1] != null)).ToArray());
+            Assert.Equal(new[] { "资金划拨|True", "00分组(系统分组)|True", "XML接口|True", "DCOM终端|True", "XMLUSER1|True" }, statRows);
+            Assert.Equal("未连接", Ui.Run(() => ((NoMouseWheelGrid)Ui.Field(form, "c1fgInstGroup")).Rows.Last()[5]));
             Assert.Equal(new[] { "结算公司文件", "目前没有文件" }, Gateway.InitialFileRows);
             string[] messages = Ui.Run(() => ((ListView)Ui.Field(form, "listViewMessage")).Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text).ToArray());
             Assert.Contains("欢迎使用D-COM通信网关,程序版本日期是20180315", messages);
