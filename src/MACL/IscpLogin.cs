@@ -206,8 +206,12 @@ namespace MISAREN.DCOM.MACL
             }
         }
 
+        /// <summary>
+        /// 从各上行库读取已用的最大流水号，以后的流水号接着它分配
+        /// </summary>
         public void GetMaxLSNum()
         {
+            MISAREN.DCOM.InstTran.ManageInstTran.GetInstance().ReadMaxLSNum();
         }
     }
 }

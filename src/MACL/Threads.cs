@@ -65,6 +65,9 @@ namespace MISAREN.DCOM.MACL
                     case "FileData":
                         FileTaskManager.GetInstance().OnFileData(element);
                         break;
+                    case "InstResult":
+                        MISAREN.DCOM.InstTran.ManageInstTran.GetInstance().OnInstResult(element);
+                        break;
                     case "UploadResult":
                         FileTaskManager.GetInstance().OnUploadResult(element);
                         break;
@@ -101,7 +104,20 @@ namespace MISAREN.DCOM.MACL
 
         public static void StartThread()
         {
-            worker.Start(delegate { return true; }, delegate (LogLevel _level, string _msg)
+            worker.Start(delegate
+            {
+                worker.RunningPosition = "发送新指令";
+                try
+                {
+                    return MISAREN.DCOM.InstTran.ManageInstTran.GetInstance().SendNewInstructions();
+                }
+                catch (System.IO.IOException ex)
+                {
+                    RealPublicMessageDgt handler = RealPublicMessageEvent;
+                    if (handler != null) handler(LogLevel.Error, "发送指令失败，原因:" + ex.Message);
+                    return true;
+                }
+            }, delegate (LogLevel _level, string _msg)
             {
                 RealPublicMessageDgt handler = RealPublicMessageEvent;
                 if (handler != null) handler(_level, _msg);

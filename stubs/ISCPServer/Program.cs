@@ -142,6 +142,9 @@ namespace ISCPServer
                 case "XmlMsg":
                     xmlMsg(_session, _request);
                     break;
+                case "Inst":
+                    inst(_session, _request);
+                    break;
                 case "UploadBegin":
                     int id = int.Parse(_request.GetAttribute("FileId"));
                     _session.UploadNames[id] = Path.GetFileName(_request.GetAttribute("Name"));
@@ -193,6 +196,23 @@ namespace ISCPServer
             {
                 if (Path.GetFileName(file) != "types.txt") notice(_session, file, DateTime.Today);
             }
+        }
+
+        /// <summary>
+        /// Answers an instruction from itself: its text must be "key=value" pairs separated by ';'
+        /// and its serial number must not be empty, or it is refused.
+        /// </summary>
+        private static void inst(Session _session, XmlElement _request)
+        {
+            string text = _request.GetAttribute("Text");
+            bool ok = _request.GetAttribute("LSNum").Length > 0 && text.Length > 0;
+            foreach (string pair in text.Split(';'))
+            {
+                ok &= pair.Length == 0 || (pair.IndexOf('=') > 0 && pair.IndexOf('=') < pair.Length - 1);
+            }
+            Console.WriteLine("INST " + _request.GetAttribute("Group") + " " + _request.GetAttribute("LSNum") + " " + (ok ? "OK" : "Fail"));
+            send(_session, build("InstResult", "Group", _request.GetAttribute("Group"), "LSNum", _request.GetAttribute("LSNum"),
+                "Result", ok ? "OK" : "Fail", "Reason", ok ? "" : "指令格式错误"));
         }
 
         /// <summary>Stores a finished upload under its name in the upload folder and answers it.</summary>
