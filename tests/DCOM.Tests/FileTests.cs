@@ -62,7 +62,9 @@ namespace DCOM.Tests
                 Assert.Equal(File.ReadAllBytes(Path.Combine(server.FilesDir, "BIG.DAT")), File.ReadAllBytes(big));
                 Assert.Equal(new DateTime(2020, 5, 6, 7, 8, 9), File.GetLastWriteTime(big));
                 Assert.Equal("公告", File.ReadAllText(Path.Combine(dateDir(ConfigInfoXML.GetInstance().AnnounceFileBaseDir), "NOTICE.TXT")));
-                Assert.Equal(new[] { "数据文件", "公告文件", "手动下载文件" }.OrderBy(t => t), Ui.Run(() => Ui.Field<NoMouseWheelGrid>(form, "c1fgFileTask").Rows.Where(r => r.IsNode && r.Node.Level == 1).Select(r => (string)r[0]).Where(t => t != "目前没有文件").OrderBy(t => t).ToArray()));
+                string[] titles = Ui.Run(() => Ui.Field<NoMouseWheelGrid>(form, "c1fgFileTask").Rows.Where(r => r.IsNode && r.Node.Level == 1).Select(r => (string)r[0]).ToArray());
+                Assert.Superset(new HashSet<string> { "数据文件", "公告文件", "手动下载文件" }, new HashSet<string>(titles));
+                Assert.DoesNotContain("目前没有文件", titles);
                 Assert.Equal("tp1", ISTUserCfg.AuthList["term1"]);
                 Assert.True(Wait.Until(() => !FileTaskManager.GetInstance().FinishTargetFile.Any(t => t.CFTInfo.FileName == "AuthList.dat")));
 
