@@ -462,6 +462,7 @@ namespace MISAREN.DCOM.FileTranTask
                 ActiveFS.Write(bytes, 0, bytes.Length);
                 task.CFTInfo.CurrentPosition = ActiveFS.Position;
                 awaitingData = false;
+                UIInterface.OnFileData(task.CFTInfo.FileId);
                 if (_data.GetAttribute("Last") != "true")
                 {
                     return;

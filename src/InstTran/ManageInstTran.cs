@@ -254,6 +254,8 @@ namespace MISAREN.DCOM.InstTran
                     }
                 }
             }
+            // 控制类限制回收的频度(至多每30秒一次)
+            CtlInterface.ExeGC();
             return idle;
         }
 
