@@ -19,6 +19,41 @@ using MISAREN.DCOM.InstTran;
 using MISAREN.DCOM.WanM;
 using MISAREN.DCOM.ISTUserManagement;
 
+namespace MISAREN.DCOM.Common
+{
+    /// <summary>
+    /// 本机(127.0.0.1)端口上的监听，XML流服务和监控服务共用
+    /// </summary>
+    public static class LoopbackListener
+    {
+        /// <summary>
+        /// 开始监听，每个连接在监听线程上交给_accepted；TcpListener.Stop结束监听
+        /// </summary>
+        public static TcpListener Start(int _port, Action<TcpClient> _accepted)
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, _port);
+            listener.Start();
+            Thread thread = new Thread(delegate ()
+            {
+                try
+                {
+                    while (true)
+                    {
+                        _accepted(listener.AcceptTcpClient());
+                    }
+                }
+                catch (SocketException)
+                {
+                    // 监听已结束
+                }
+            });
+            thread.IsBackground = true;
+            thread.Start();
+            return listener;
+        }
+    }
+}
+
 namespace MISAREN.DCOM.ISTUserManagement
 {
     /// <summary>
@@ -129,28 +164,12 @@ namespace MISAREN.DCOM.XMLStreamUI
 
         public void Start()
         {
-            TcpListener current = new TcpListener(IPAddress.Loopback, ConfigInfoXML.GetInstance().XMLStreamPort);
-            current.Start();
-            listener = current;
-            Thread thread = new Thread(delegate ()
+            listener = LoopbackListener.Start(ConfigInfoXML.GetInstance().XMLStreamPort, delegate (TcpClient _client)
             {
-                try
-                {
-                    while (true)
-                    {
-                        TcpClient client = current.AcceptTcpClient();
-                        Thread serve = new Thread(delegate () { serveClient(client); });
-                        serve.IsBackground = true;
-                        serve.Start();
-                    }
-                }
-                catch (SocketException)
-                {
-                    // Quit停止了监听
-                }
+                Thread serve = new Thread(delegate () { serveClient(_client); });
+                serve.IsBackground = true;
+                serve.Start();
             });
-            thread.IsBackground = true;
-            thread.Start();
         }
 
         public void Quit()
@@ -359,29 +378,14 @@ namespace MISAREN.DCOM.Monitor
 
         public void Start()
         {
-            TcpListener current = new TcpListener(IPAddress.Loopback, ConfigInfoXML.GetInstance().MonitorPort);
-            current.Start();
-            listener = current;
-            Thread thread = new Thread(delegate ()
+            listener = LoopbackListener.Start(ConfigInfoXML.GetInstance().MonitorPort, delegate (TcpClient _client)
             {
-                try
+                using (_client)
                 {
-                    while (true)
-                    {
-                        using (TcpClient client = current.AcceptTcpClient())
-                        {
-                            byte[] line = Encoding.UTF8.GetBytes(StateLine() + "\r\n");
-                            client.GetStream().Write(line, 0, line.Length);
-                        }
-                    }
-                }
-                catch (SocketException)
-                {
-                    // Quit停止了监听
+                    byte[] line = Encoding.UTF8.GetBytes(StateLine() + "\r\n");
+                    _client.GetStream().Write(line, 0, line.Length);
                 }
             });
-            thread.IsBackground = true;
-            thread.Start();
         }
 
         public void Quit()
