@@ -1667,6 +1667,7 @@ namespace MISAREN.DCOM
             frmManageConfig _frmConfig = new frmManageConfig(accountManager,ctlDCOM.GetInstance().CtlInterface,this);
             DialogResult _result = _frmConfig.ShowDialog();
             CGlobalDefine.strChmIndex = "参数配置";
+            if (this.forceQuitSyste) this.Close();
         }
 
         /// <summary>

@@ -596,10 +596,11 @@ namespace MISAREN.DCOM
                     // that updateData copies out of the controls.
                     updateData();
                     saveConfigData();
-                    // The force flag is set before Close, so the main window sees it while it is
-                    // closing.
+                    // The dialog closes itself without the unsaved-changes question; the main window
+                    // closes once ShowDialog returns with the force flag set.
                     parentWin.ForceQuitSystem = true;
-                    parentWin.Close();
+                    isDirty = false;
+                    this.Close();
                 }
             }
         }

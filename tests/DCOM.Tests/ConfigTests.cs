@@ -180,7 +180,7 @@ namespace DCOM.Tests
         }
 
         [Fact]
-        public void OkAsksToRestartSavesOnYesAndClosesTheMainWindow()
+        public void OkAsksToRestartAndSavesOnYes()
         {
             string configFile = ConfigInfoXML.GetInstance().ConfigFilePath;
             string shipped = File.ReadAllText(configFile);
@@ -211,8 +211,10 @@ namespace DCOM.Tests
                 Assert.Equal(shipped, File.ReadAllText(configFile));
                 Ui.MessageBoxAnswer = DialogResult.Yes;
                 Ui.Run(() => Ui.Call(dialog, "btnOk_Click", null, EventArgs.Empty));
+                // the dialog closes itself without asking again; the main window closes after ShowDialog
                 Assert.Equal(new[] { "您对配置做了修改，不保存就退出吗？", "您修改了配置，需要重新启动程序才能生效！现在就退出程序吗？", "您修改了配置，需要重新启动程序才能生效！现在就退出程序吗？" }, Ui.MessageBoxTexts);
-                Assert.True(Ui.Run(() => parent.IsDisposed || !parent.Visible), "parent open");
+                Assert.False(Ui.Run(() => dialog.Visible), "dialog open");
+                Assert.True(parent.ForceQuitSystem);
 
                 string error = "";
                 Assert.True(ConfigInfoXML.GetInstance().LoadEx(ref error));
@@ -226,8 +228,26 @@ namespace DCOM.Tests
                 File.WriteAllText(configFile, shipped);
                 string error = "";
                 ConfigInfoXML.GetInstance().LoadEx(ref error);
-                Gateway.RestoreMain(true);
+                Gateway.RestoreMain(false);
                 close(dialog);
+            }
+        }
+
+        [Fact]
+        public void YesToRestartEndsTheProgramStartedByTheReadme()
+        {
+            using (GatewayProcess gateway = new GatewayProcess())
+            {
+                gateway.LoginShippedOperator();
+                gateway.RefocusMainWindow();
+                GatewayProcess.Keys("ctrl+shift+p");
+                GatewayProcess.ClickIn("配置", 509, 20);   // 其他配置
+                GatewayProcess.ClickIn("配置", 223, 53);   // 使用EKey
+                GatewayProcess.ClickIn("配置", 370, 346);  // 确定
+                GatewayProcess.Keys("Return");              // Yes
+                Assert.True(gateway.Process.WaitForExit(20000), "still running");
+                Assert.Contains("<UseEKey>True</UseEKey>", File.ReadAllText(Path.Combine(gateway.Dir, ConfigInfoXML.CONFIG_FILE_NAME)));
+                Assert.Contains("用户退出D-COM通信网关系统", gateway.LogText);
             }
         }
     }

@@ -293,9 +293,17 @@ namespace DCOM.Tests
             xdotool("windowfocus " + xdotool("search --onlyvisible --name D-COM").Split('\n')[0]);
         }
 
+        /// <summary>Clicks at a point of the visible window named _name (xdotool's name search does not match Chinese).</summary>
+        public static void ClickIn(string _name, int _x, int _y)
+        {
+            Thread.Sleep(800);
+            string window = xdotool("search --onlyvisible --name .").Split('\n').First(w => xdotool("getwindowname " + w) == _name);
+            xdotool("mousemove --window " + window + " " + _x + " " + _y + " click 1");
+        }
+
         private static string xdotool(string _args)
         {
-            Process run = Process.Start(new ProcessStartInfo("xdotool", _args) { UseShellExecute = false, RedirectStandardOutput = true });
+            Process run = Process.Start(new ProcessStartInfo("xdotool", _args) { UseShellExecute = false, RedirectStandardOutput = true, StandardOutputEncoding = System.Text.Encoding.UTF8 });
             string output = run.StandardOutput.ReadToEnd();
             run.WaitForExit();
             return output.Trim();
