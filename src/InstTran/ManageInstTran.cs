@@ -16,37 +16,78 @@ namespace MISAREN.DCOM.InstTran
 {
     /// <summary>
     /// XML流接口的报文(上行)或应答(下行)记录文件：每条记录一行；RecNum为文件中的记录数，
-    /// 其余为本次运行的计数
+    /// 其余为文件中已发送、成功、失败的记录数
     /// </summary>
     public class ISFFile
     {
         private string path;
+        private readonly List<long> starts = new List<long>();
         public ulong RecNum;
         public long SentRecNum;
         public ulong OKRecNum;
         public ulong BadRecNum;
 
         /// <summary>
-        /// 打开(没有时建立)记录文件，记录数从文件读取
+        /// 打开(没有时建立)记录文件。每行以状态开头(同上行库的ZT)，记录数和各状态的计数从文件读取
         /// </summary>
         public void Open(string _path)
         {
             path = _path;
             Directory.CreateDirectory(Path.GetDirectoryName(path));
-            if (!File.Exists(path))
+            byte[] data = File.Exists(path) ? File.ReadAllBytes(path) : new byte[0];
+            File.AppendAllText(path, "");
+            for (int i = 0; i < data.Length; i++)
             {
-                File.WriteAllText(path, "");
+                if (i == 0 || data[i - 1] == '\n')
+                {
+                    starts.Add(i);
+                    RecNum++;
+                    count(ManageInstTran.STATUS_NEW, ((char)data[i]).ToString());
+                }
             }
-            RecNum = (ulong)File.ReadAllLines(path).Length;
         }
 
-        public void Record(string _line)
+        /// <summary>
+        /// 记下一行及其状态，返回记录号
+        /// </summary>
+        public int Record(string _line, string _state)
         {
             lock (this)
             {
-                File.AppendAllText(path, _line.Replace("\n", " ") + "\n");
+                starts.Add(new FileInfo(path).Length);
+                File.AppendAllText(path, _state + "\t" + _line.Replace("\n", " ") + "\n");
                 RecNum++;
+                count(ManageInstTran.STATUS_NEW, _state);
+                return starts.Count - 1;
             }
+        }
+
+        /// <summary>
+        /// 改写一条记录的状态
+        /// </summary>
+        public void SetState(int _record, string _state)
+        {
+            lock (this)
+            {
+                using (FileStream file = new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite))
+                {
+                    file.Position = starts[_record];
+                    string old = ((char)file.ReadByte()).ToString();
+                    file.Position = starts[_record];
+                    file.WriteByte((byte)_state[0]);
+                    count(old, _state);
+                }
+            }
+        }
+
+        /// <summary>
+        /// 离开新记录状态的算已发送(未与主站连接而拒绝的也算)，成功、失败各自计数
+        /// </summary>
+        private void count(string _old, string _new)
+        {
+            if (_old == ManageInstTran.STATUS_NEW && _new != ManageInstTran.STATUS_NEW) SentRecNum++;
+            if (_new == ManageInstTran.STATUS_OK) OKRecNum++;
+            if (_new == ManageInstTran.STATUS_BAD) BadRecNum++;
         }
     }
 

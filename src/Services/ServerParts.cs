@@ -136,7 +136,6 @@ namespace MISAREN.DCOM.XMLStreamUI
         private TcpListener listener;
         private readonly List<Session> sessions = new List<Session>();
         private readonly Dictionary<int, Session> waitingAnswers = new Dictionary<int, Session>();
-        private int nextMessageId;
 
         /// <summary>
         /// 已登录XML用户的会话计数，按用户名索引
@@ -265,8 +264,8 @@ namespace MISAREN.DCOM.XMLStreamUI
             {
                 logger.PublishMsg(LogLevel.Debug, "XML流数据(" + _session.User + "→ISCP):" + _message);
             }
-            inst.XMLSXISF_File.Record(_session.User + "\t" + _message);
-            int id = Interlocked.Increment(ref nextMessageId);
+            // 报文的记录号即发往主站的Id
+            int id = inst.XMLSXISF_File.Record(_session.User + "\t" + _message, ManageInstTran.STATUS_NEW);
             bool sent = false;
             if (GlobalBuffer.GetInstance().CommStatus == COMMSTATUS.Connected)
             {
@@ -275,7 +274,7 @@ namespace MISAREN.DCOM.XMLStreamUI
                     waitingAnswers[id] = _session;
                 }
                 // 先计数，应答可能在发送返回前就到了
-                inst.XMLSXISF_File.SentRecNum++;
+                inst.XMLSXISF_File.SetState(id, ManageInstTran.STATUS_SENT);
                 UserSessDataSet[_session.User].SentToISCPCount++;
                 try
                 {
@@ -284,7 +283,6 @@ namespace MISAREN.DCOM.XMLStreamUI
                 }
                 catch (IOException)
                 {
-                    inst.XMLSXISF_File.SentRecNum--;
                     UserSessDataSet[_session.User].SentToISCPCount--;
                 }
             }
@@ -294,7 +292,7 @@ namespace MISAREN.DCOM.XMLStreamUI
                 {
                     waitingAnswers.Remove(id);
                 }
-                inst.XMLSXISF_File.BadRecNum++;
+                inst.XMLSXISF_File.SetState(id, ManageInstTran.STATUS_BAD);
                 _session.Writer.WriteLine(IscpMessage.Build("XmlMsgResult", "Result", "Fail", "Reason", "未与ISCP主站连接"));
             }
         }
@@ -315,16 +313,10 @@ namespace MISAREN.DCOM.XMLStreamUI
                 waitingAnswers.Remove(id);
             }
             ManageInstTran inst = ManageInstTran.GetInstance();
-            if (_result.GetAttribute("Result") == "OK")
-            {
-                inst.XMLSXISF_File.OKRecNum++;
-            }
-            else
-            {
-                inst.XMLSXISF_File.BadRecNum++;
-            }
+            string state = _result.GetAttribute("Result") == "OK" ? ManageInstTran.STATUS_OK : ManageInstTran.STATUS_BAD;
+            inst.XMLSXISF_File.SetState(id, state);
             string answer = _result.OuterXml;
-            inst.XMLXXISF_File.Record(session.User + "\t" + answer);
+            inst.XMLXXISF_File.Record(session.User + "\t" + answer, state);
             if (ConfigInfoXML.GetInstance().IsLogXMLData)
             {
                 logger.PublishMsg(LogLevel.Debug, "XML流数据(ISCP→" + session.User + "):" + answer);

@@ -53,6 +53,7 @@ namespace DCOM.Tests
             }
             ISFFile sx = ManageInstTran.GetInstance().XMLSXISF_File;
             ulong records = sx.RecNum, badCount = sx.BadRecNum;
+            long sentCount = sx.SentRecNum;
             using (XmlUser user = new XmlUser("LOGIN XMLUSER1 123456"))
             {
                 Assert.Equal("OK", user.Reader.ReadLine());
@@ -60,9 +61,35 @@ namespace DCOM.Tests
                 Assert.Equal("<XmlMsgResult Result=\"Fail\" Reason=\"未与ISCP主站连接\" />", user.Ask("<Query />"));
                 Assert.Equal(records + 1, sx.RecNum);
                 Assert.Equal(badCount + 1, sx.BadRecNum);
+                // refused: failed, not waiting
+                Assert.Equal(sentCount + 1, sx.SentRecNum);
                 Assert.Equal(0UL, XMLStreamServer.GetInstance().UserSessDataSet["XMLUSER1"].SentToISCPCount);
             }
             Assert.True(Wait.Until(() => !XMLStreamServer.GetInstance().UserSessDataSet.ContainsKey("XMLUSER1")));
+        }
+
+        [Fact]
+        public void CountsOfTheDaysRecordFileAreReadBackByTheNextRun()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "dcom-isf-" + Guid.NewGuid().ToString("N"), "XMLSX.isf");
+            ISFFile run = new ISFFile();
+            run.Open(path);
+            int answered = run.Record("XMLUSER1\t<查询 />", ManageInstTran.STATUS_NEW);
+            int failed = run.Record("XMLUSER1\tnot xml", ManageInstTran.STATUS_NEW);
+            int waiting = run.Record("XMLUSER1\t<Query />", ManageInstTran.STATUS_NEW);
+            int refused = run.Record("XMLUSER1\t<Query />", ManageInstTran.STATUS_NEW);
+            run.Record("XMLUSER1\t<Query />", ManageInstTran.STATUS_NEW);
+            foreach (int sent in new[] { answered, failed, waiting }) run.SetState(sent, ManageInstTran.STATUS_SENT);
+            run.SetState(answered, ManageInstTran.STATUS_OK);
+            run.SetState(failed, ManageInstTran.STATUS_BAD);
+            run.SetState(refused, ManageInstTran.STATUS_BAD);
+            Assert.Equal(new object[] { 5UL, 4L, 1UL, 2UL }, new object[] { run.RecNum, run.SentRecNum, run.OKRecNum, run.BadRecNum });
+
+            ISFFile next = new ISFFile();
+            next.Open(path);
+            Assert.Equal(new object[] { 5UL, 4L, 1UL, 2UL }, new object[] { next.RecNum, next.SentRecNum, next.OKRecNum, next.BadRecNum });
+            Assert.Equal("3\tXMLUSER1\t<Query />", File.ReadAllLines(path)[refused]);
+            Directory.Delete(Path.GetDirectoryName(path), true);
         }
 
         [Fact]
