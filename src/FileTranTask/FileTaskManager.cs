@@ -392,7 +392,7 @@ namespace MISAREN.DCOM.FileTranTask
         }
 
         /// <summary>
-        /// 发送文件数据线程的一步：没有正在传输的文件时开始下一个排队的下载，按接收速率请求下一块数据。
+        /// 发送文件数据线程的一步：没有正在传输的文件时开始下一个排队的传输，按接收速率请求(下载)或按发送速率发出(上传)下一块数据。
         /// 返回是否空闲。
         /// </summary>
         public bool RequestNextFileData()
@@ -424,21 +424,23 @@ namespace MISAREN.DCOM.FileTranTask
                     }
                 }
                 task = GetFileTaskByFileId(ActiveFileId);
+                if (task.CFTInfo.IsDownload && awaitingData)
+                {
+                    return true;
+                }
+                // 接收速率(下载)、发送速率(上传)(Kb/s)限制每秒传输的字节数，0为不限速；上传结束的通知不等
+                int rate = task.CFTInfo.IsDownload ? config.RecvRate : config.SendRate;
+                bool hasData = task.CFTInfo.IsDownload || task.CFTInfo.CurrentPosition < task.CFTInfo.FileLength;
+                if (rate > 0 && hasData && (DateTime.Now - blockRequestTime).TotalMilliseconds < FILE_BLOCK_SIZE * 8.0 / rate)
+                {
+                    return true;
+                }
+                blockRequestTime = DateTime.Now;
                 if (!task.CFTInfo.IsDownload)
                 {
                     return sendNextUploadData(task);
                 }
-                else if (awaitingData)
-                {
-                    return true;
-                }
-                // 接收速率(Kb/s)限制每秒请求的字节数，0为不限速
-                if (config.RecvRate > 0 && (DateTime.Now - blockRequestTime).TotalMilliseconds < FILE_BLOCK_SIZE * 8.0 / config.RecvRate)
-                {
-                    return true;
-                }
                 awaitingData = true;
-                blockRequestTime = DateTime.Now;
             }
             sendToISCP(IscpMessage.Build("FileDataReq", "FileId", task.CFTInfo.FileId, "Offset", task.CFTInfo.CurrentPosition, "Length", FILE_BLOCK_SIZE));
             return false;

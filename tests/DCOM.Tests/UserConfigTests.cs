@@ -65,5 +65,38 @@ namespace DCOM.Tests
                 LinkTests.Logoff(form);
             }
         }
+
+        [Fact]
+        public void UploadIsPacedBySendRate()
+        {
+            frmDCOM form = Gateway.Form;
+            string dir = ConfigInfoXML.GetInstance().UserConfigDir;
+            if (Directory.Exists(dir)) Directory.Delete(dir, true);
+            Directory.CreateDirectory(dir);
+            byte[] noise = new byte[200000];
+            new Random(1).NextBytes(noise);
+            File.WriteAllBytes(Path.Combine(dir, "noise.cfg"), noise);
+            // 800 Kb/s: a 64 KB block each 655 ms, so the four blocks take three pauses
+            ConfigInfoXML.GetInstance().SendRate = 800;
+            try
+            {
+                using (IscpStandIn server = new IscpStandIn())
+                {
+                    LinkTests.Login(form, server);
+                    Assert.True(Wait.Until(() => MISAREN.DCOM.Common.GlobalBuffer.GetInstance().CommStatus == MISAREN.DCOM.Entity.COMMSTATUS.Connected));
+                    Ui.MessageBoxAnswer = DialogResult.Yes;
+                    DateTime start = DateTime.Now;
+                    Ui.Run(() => Ui.Call(form, "UploadUserConfig", null, EventArgs.Empty));
+                    Assert.True(server.WaitFor("UPLOADED USERCONFIG.ZIP"));
+                    Assert.True((DateTime.Now - start).TotalMilliseconds > 1900, "not paced");
+                    Ui.MessageBoxAnswer = DialogResult.OK;
+                    LinkTests.Logoff(form);
+                }
+            }
+            finally
+            {
+                ConfigInfoXML.GetInstance().SendRate = 0;
+            }
+        }
     }
 }
