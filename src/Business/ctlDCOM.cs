@@ -524,6 +524,7 @@ namespace MISAREN.DCOM.Business
             ctlInterface.ExeGCEvent += new CTLInterface.ExeGCDgt(onExeGC);
 
             ctlInterface.OnLinkOKEvent += new CTLInterface.OnLinkOKDgt(onLinkOK);
+            ctlInterface.OnLinkBrokenEvent += new CTLInterface.OnLinkBrokenDgt(onLinkBroken);
             ctlInterface.LogOffFromISCPEvent += new CTLInterface.LogOffFromISCPDgt(onLogOffFromISCP);
             ctlInterface.LoginToISCPEvent += new CTLInterface.LoginToISCPDgt(onLoginToISCP);
 

@@ -57,6 +57,18 @@ namespace MISAREN.DCOM.ControlerInterface
             }
         }
 
+        public delegate void OnLinkBrokenDgt();
+        public event OnLinkBrokenDgt OnLinkBrokenEvent;
+
+        public void OnLinkBroken()
+        {
+            OnLinkBrokenDgt handler = OnLinkBrokenEvent;
+            if (handler != null)
+            {
+                handler();
+            }
+        }
+
         public delegate int LogOffFromISCPDgt(bool _synch);
         public event LogOffFromISCPDgt LogOffFromISCPEvent;
 

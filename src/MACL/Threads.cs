@@ -41,7 +41,7 @@ namespace MISAREN.DCOM.MACL
                 worker.Stop();
                 if (GlobalBuffer.GetInstance().HasRequireLogin)
                 {
-                    IscpLogin.GetInstance().OnLinkBroken();
+                    IscpLogin.GetInstance().CtlInterface.OnLinkBroken();
                 }
                 return false;
             }
