@@ -239,12 +239,11 @@ namespace DCOM.Tests
             using (GatewayProcess gateway = new GatewayProcess())
             {
                 gateway.LoginShippedOperator();
-                gateway.RefocusMainWindow();
-                GatewayProcess.Keys("ctrl+shift+p");
+                gateway.OpenWithKey("ctrl+shift+p", "配置");
                 GatewayProcess.ClickIn("配置", 509, 20);   // 其他配置
                 GatewayProcess.ClickIn("配置", 223, 53);   // 使用EKey
                 GatewayProcess.ClickIn("配置", 370, 346);  // 确定
-                GatewayProcess.Keys("Return");              // Yes
+                GatewayProcess.KeysIn("退出程序确认！", "Return");
                 Assert.True(gateway.Process.WaitForExit(20000), "still running");
                 Assert.Contains("<UseEKey>True</UseEKey>", File.ReadAllText(Path.Combine(gateway.Dir, ConfigInfoXML.CONFIG_FILE_NAME)));
                 Assert.Contains("用户退出D-COM通信网关系统", gateway.LogText);

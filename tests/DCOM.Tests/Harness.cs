@@ -285,20 +285,46 @@ namespace DCOM.Tests
         }
 
         /// <summary>
-        /// Gives the main window back the keyboard focus, which nothing does after a message box
-        /// closes (there is no window manager). The gateway this test process runs is never shown.
+        /// Gives the main window back the keyboard focus, which nothing does after a dialog closes
+        /// (there is no window manager): a click into the empty part of the file list, as xdotool's
+        /// windowfocus alone can leave Mono's own focus on the closed dialog on a busy machine.
+        /// The gateway this test process runs is never shown.
         /// </summary>
-        public void RefocusMainWindow()
+        private void RefocusMainWindow()
         {
-            xdotool("windowfocus " + xdotool("search --onlyvisible --name D-COM").Split('\n')[0]);
+            xdotool("mousemove --window " + xdotool("search --onlyvisible --name D-COM").Split('\n')[0] + " 500 380 click 1");
         }
 
         /// <summary>Clicks at a point of the visible window named _name (xdotool's name search does not match Chinese).</summary>
         public static void ClickIn(string _name, int _x, int _y)
         {
-            Thread.Sleep(800);
-            string window = xdotool("search --onlyvisible --name .").Split('\n').First(w => xdotool("getwindowname " + w) == _name);
-            xdotool("mousemove --window " + window + " " + _x + " " + _y + " click 1");
+            xdotool("mousemove --window " + waitForWindow(_name) + " " + _x + " " + _y + " click 1");
+        }
+
+        /// <summary>Waits for the visible window named _name (a message box: its caption), focuses it and sends the keys.</summary>
+        public static void KeysIn(string _name, params string[] _keys)
+        {
+            xdotool("windowfocus " + waitForWindow(_name));
+            Keys(_keys);
+        }
+
+        /// <summary>Sends _key to the main window, then the keys into the window named _name that it opens.</summary>
+        public void OpenWithKey(string _key, string _name, params string[] _keys)
+        {
+            RefocusMainWindow();
+            Keys(_key);
+            KeysIn(_name, _keys);
+        }
+
+        private static string waitForWindow(string _name)
+        {
+            for (int i = 0; i < 100; i++)
+            {
+                Thread.Sleep(300);
+                string window = xdotool("search --onlyvisible --name .").Split('\n').FirstOrDefault(w => w != "" && xdotool("getwindowname " + w) == _name);
+                if (window != null) return window;
+            }
+            throw new Xunit.Sdk.XunitException(_name + " is not shown");
         }
 
         private static string xdotool(string _args)

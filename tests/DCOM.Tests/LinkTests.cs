@@ -156,10 +156,9 @@ namespace DCOM.Tests
                 string config = System.IO.Path.Combine(gateway.Dir, ConfigInfoXML.CONFIG_FILE_NAME);
                 System.IO.File.WriteAllText(config, System.IO.File.ReadAllText(config).Replace("<ServerPort>9100</ServerPort>", "<ServerPort>" + server.Port + "</ServerPort>"));
                 gateway.LoginShippedOperator();
-                GatewayProcess.Keys("ctrl+shift+d", "=user1", "Tab", "=pw1", "Return");
+                gateway.OpenWithKey("ctrl+shift+d", "登录ISCP主站", "=user1", "Tab", "=pw1", "Return");
                 Assert.True(gateway.WaitForLog("登录ISCP主站成功"));
-                gateway.RefocusMainWindow();
-                GatewayProcess.Keys("ctrl+shift+x", "Return");
+                gateway.OpenWithKey("ctrl+shift+x", "退出程序", "Return");
                 Assert.True(server.WaitFor("LOGOFF user1"));
                 Assert.True(gateway.Process.WaitForExit(20000));
             }

@@ -68,7 +68,7 @@ namespace DCOM.Tests
                 gateway.LoginShippedOperator();
                 string configFile = Path.Combine(gateway.Dir, ConfigInfoXML.CONFIG_FILE_NAME);
                 DateTime shipped = File.GetLastWriteTime(configFile);
-                GatewayProcess.Keys("ctrl+shift+x", "Return");
+                gateway.OpenWithKey("ctrl+shift+x", "退出程序", "Return");
                 Assert.True(gateway.Process.WaitForExit(20000), "still running");
                 Assert.True(File.GetLastWriteTime(configFile) > shipped, "not saved");
                 Assert.Contains("<StoreFileDateCount>30</StoreFileDateCount>", File.ReadAllText(configFile));

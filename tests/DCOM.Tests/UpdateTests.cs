@@ -60,7 +60,7 @@ namespace DCOM.Tests
                 prepareUpdate(gateway.Dir, "99.0.0", false);
                 gateway.LoginShippedOperator();
                 Thread.Sleep(2000);
-                GatewayProcess.Keys("ctrl+shift+u", "Return");
+                gateway.OpenWithKey("ctrl+shift+u", "版本更新说明", "Return");
                 Assert.True(Wait.Until(() => File.Exists(Path.Combine(gateway.Dir, "NEW.txt")), 30));
                 Assert.True(Wait.Until(() => gateway.LogCount("开始显示本地用户登录窗体") == 2, 30));
             }
@@ -90,12 +90,11 @@ namespace DCOM.Tests
                 string config = Path.Combine(gateway.Dir, "DCOMConfig.xml");
                 File.WriteAllText(config, File.ReadAllText(config).Replace("<ServerPort>9100</ServerPort>", "<ServerPort>" + server.Port + "</ServerPort>"));
                 gateway.LoginShippedOperator();
-                GatewayProcess.Keys("ctrl+shift+d", "=user1", "Tab", "=pw1", "Return");
+                gateway.OpenWithKey("ctrl+shift+d", "登录ISCP主站", "=user1", "Tab", "=pw1", "Return");
                 Assert.True(gateway.WaitForLog("登录ISCP主站成功"));
                 Thread.Sleep(1500);
                 GatewayProcess.Keys("Return");
-                Thread.Sleep(1500);
-                GatewayProcess.Keys("Return");
+                GatewayProcess.KeysIn("退出程序", "Return");
                 Assert.True(Wait.Until(() => File.Exists(Path.Combine(gateway.Dir, "NEW.txt")), 30));
                 Assert.True(Wait.Until(() => gateway.LogCount("开始显示本地用户登录窗体") == 2, 30));
             }
