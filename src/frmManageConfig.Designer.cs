@@ -909,6 +909,7 @@ namespace MISAREN.DCOM
         string oldBizFileDir = "";
         string oldAnnoFileDir = "";
         string oldAutoUploadFileDir = "";
+        private string dateTimeFormatShortDate = MISAREN.DCOM.Configuration.ConfigInfoXML.GetInstance().DateTimeFormatShortDate;
 
         MISAREN.DCOM.ControlerInterface.CTLInterface ctlInterface;
         frmDCOM parentWin;

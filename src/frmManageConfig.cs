@@ -563,7 +563,6 @@ namespace MISAREN.DCOM
             autoUploadFileDir = System.IO.Path.GetDirectoryName(autoUploadFileDir + @"\xx.xx");
             autoBackup = cbAutoBackup.Checked;
             userEKey = cbUserEKey.Checked;
-            MISAREN.DCOM.ISTUserManagement.ISTUserCfg.UpdateISTEkeyCfg(userEKey);
 
             // int.Parse relies on SpeedSettingsValidated having left only digits in both boxes.
             // Non-digit text is reset to "0", which the labels describe as no limit.
@@ -616,10 +615,12 @@ namespace MISAREN.DCOM
             ctlInterface.SetAutoUploadFileDir(autoUploadFileDir);
             ctlInterface.SetAutoBackup(autoBackup);
             ctlInterface.SetUseEKey(userEKey);
+            MISAREN.DCOM.ISTUserManagement.ISTUserCfg.UpdateISTEkeyCfg(userEKey);
             ctlInterface.SetServerAddress(ipAddress);
             ctlInterface.SetSendRate(sendRate);
             ctlInterface.SetRecvRate(recvRate);
             ctlInterface.SetIsLogXMLData(isLogXMLData);
+            config.DateTimeFormatShortDate = dateTimeFormatShortDate;
             ctlInterface.SetXMLStrmUIUserInfo(xmlStrmUIUsers);
 
             // All setters are applied first and then persisted in one call. The log below reads
@@ -688,13 +689,14 @@ namespace MISAREN.DCOM
         private bool validateData()
         {
             // Every row is compared with every row, the header included. A pair is reported only
-            // when the names differ and the paths are equal, so a row never matches itself.
+            // when the names differ and the paths are equal as updateData stores them, so a row
+            // never matches itself.
             foreach (C1.Win.C1FlexGrid.Row row in this.c1fgInstGroup.Rows)
             {
                 foreach (C1.Win.C1FlexGrid.Row checkRow in this.c1fgInstGroup.Rows)
                 {
                     if (string.Compare(checkRow[LVITEM_COL_INSTGROUPNAME_IDX] as string, row[LVITEM_COL_INSTGROUPNAME_IDX] as string) != 0
-                        && string.Compare(checkRow[LVITEM_COL_INSTGROUPPATH_IDX] as string, row[LVITEM_COL_INSTGROUPPATH_IDX] as string) == 0)
+                        && string.Compare(groupPathOf(checkRow[LVITEM_COL_INSTGROUPPATH_IDX] as string), groupPathOf(row[LVITEM_COL_INSTGROUPPATH_IDX] as string)) == 0)
                     {
                         MessageBox.Show(checkRow[LVITEM_COL_INSTGROUPNAME_IDX] + "分组与"
                         + row[LVITEM_COL_INSTGROUPNAME_IDX] + "分组的分组目录重复，请重新选择一个不同的分组目录。"
@@ -706,6 +708,14 @@ namespace MISAREN.DCOM
             }
 
             return true;
+        }
+
+        /// <summary>
+        /// 分组目录按updateData保存的形式：去掉首尾的分隔符，如"D:\inst\"与"D:\inst"相同。
+        /// </summary>
+        private static string groupPathOf(string _path)
+        {
+            return System.IO.Path.GetDirectoryName(_path.Trim(new char[] { '\\', '/' }) + @"\xx.xx");
         }
 
         private void btnCancel_Click(object sender, EventArgs e)
@@ -906,7 +916,7 @@ namespace MISAREN.DCOM
                     {
                         if (row.Index != e.Row)
                         {
-                            if (string.Compare(row[LVITEM_COL_INSTGROUPPATH_IDX] as string, groupPath) == 0)
+                            if (string.Compare(groupPathOf(row[LVITEM_COL_INSTGROUPPATH_IDX] as string), groupPathOf(groupPath)) == 0)
                             {
                                 this.c1fgInstGroup.Rows[e.Row][e.Col] = editTemp;//即把单元格的值设置为原来的值,若有的话
 
@@ -1121,6 +1131,7 @@ namespace MISAREN.DCOM
                 addInstGroupToInstTag(dialog.InstGroupValue);
                 isDirty = true;
             }
+            dialog.Dispose();
         }
 
         private void btDeleteGroup_Click(object sender, EventArgs e)
@@ -1152,8 +1163,9 @@ namespace MISAREN.DCOM
 
         private void cbAutoDnldManualMDTypeFile_CheckedChanged(object sender, EventArgs e)
         {
-            // The flag is recomputed from this control alone, against the value loaded at start.
-            this.isDirty = cbAutoDnldManualMDTypeFile.Checked == autoDnldMDTypeFile ? false : true;
+            // A change against the value loaded at start marks the dialog dirty; a flag set by
+            // another control stays.
+            this.isDirty |= cbAutoDnldManualMDTypeFile.Checked == autoDnldMDTypeFile ? false : true;
         }
 
         private void c1fgOther_Click(object sender, EventArgs e)
@@ -1243,6 +1255,7 @@ namespace MISAREN.DCOM
             if (false == System.IO.Directory.Exists(bizFileDir))
             {
                 this.c1fgBizFile.Rows[e.Row][e.Col] = oldBizFileDir;
+                bizFileDir = oldBizFileDir;
                 MessageBox.Show("数据文件目录不存在，请重新选择数据文件目录", "数据文件目录错误",
                                  MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
@@ -1259,6 +1272,7 @@ namespace MISAREN.DCOM
             if (false == System.IO.Directory.Exists(anonouceDir))
             {
                 this.c1fgAnnounce.Rows[e.Row][e.Col] = oldAnnoFileDir;
+                anonouceDir = oldAnnoFileDir;
                 MessageBox.Show("公告文件目录不存在，请重新选择公告文件目录", "公告文件目录错误",
                                  MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
@@ -1285,11 +1299,15 @@ namespace MISAREN.DCOM
                 MessageBox.Show("手动上传文件目录不存在，请重新选择数据文件目录", "手动上传文件目录错误",
                                  MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
+            else if (string.Compare(autoUploadFileDir, text) != 0)
+            {
+                isDirty = true;
+            }
         }
 
         private void cbAutoBackup_CheckedChanged(object sender, EventArgs e)
         {
-            isDirty = !(cbAutoBackup.Checked == autoBackup);
+            isDirty |= !(cbAutoBackup.Checked == autoBackup);
         }
 
         private void btAddIP_Click(object sender, EventArgs e)
@@ -1303,6 +1321,7 @@ namespace MISAREN.DCOM
                 this.lbIPAddress.SelectedIndex = this.lbIPAddress.Items.Count - 1;
                 this.isDirty = true;
             }
+            ipDialog.Dispose();
         }
 
         private void btRemoveIP_Click(object sender, EventArgs e)
@@ -1342,19 +1361,19 @@ namespace MISAREN.DCOM
 
             int speedValue = Int32.Parse(tb.Text);
             int currentRate = (tb == this.txtRecvSpeed) ? this.recvRate : this.sendRate;
-            // The flag is recomputed against the loaded rate, so typing the original value back
-            // clears it.
-            this.isDirty = !(currentRate == speedValue);
+            // A rate other than the loaded one marks the dialog dirty; the loaded rate leaves a flag
+            // set by another control as it is.
+            this.isDirty |= !(currentRate == speedValue);
         }
 
         private void cbUserEKey_CheckedChanged(object sender, EventArgs e)
         {
-            this.isDirty = !(this.cbUserEKey.Checked == this.userEKey);
+            this.isDirty |= !(this.cbUserEKey.Checked == this.userEKey);
         }
 
         private void cbIsLogXMLData_CheckedChanged(object sender, EventArgs e)
         {
-            this.isDirty = !(this.cbIsLogXMLData.Checked == this.isLogXMLData);
+            this.isDirty |= !(this.cbIsLogXMLData.Checked == this.isLogXMLData);
         }
 
         private void CreateXMLUser_Click(object sender, EventArgs e)
@@ -1370,6 +1389,7 @@ namespace MISAREN.DCOM
                 this.addXMLUserToXMLUserTag(dialog.XmlStrmUIUser);
                 isDirty = true;
             }
+            dialog.Dispose();
         }
 
         private void btDelXMLUser_Click(object sender, EventArgs e)
@@ -1416,6 +1436,7 @@ namespace MISAREN.DCOM
                 this.addXMLUserToXMLUserTag(dialog.XmlStrmUIUser);
                 isDirty = true;
             }
+            dialog.Dispose();
         }
 
         private void rbDateTimeFocus()
@@ -1442,23 +1463,22 @@ namespace MISAREN.DCOM
         private void rbDateTimeYYYYMD_Click(object sender, EventArgs e)
         {
             this.richInfo.Text = "配置数据文件、公告文件的目录格式为YYYY-M-D(如：2016-3-1)";
-            // The format is written straight into the shared config instance when clicked, not
-            // through saveConfigData. It then persists with the next SaveConfig.
-            MISAREN.DCOM.Configuration.ConfigInfoXML.GetInstance().DateTimeFormatShortDate = "yyyy-M-d";
+            // The format is kept here and reaches the shared config only through saveConfigData.
+            dateTimeFormatShortDate = "yyyy-M-d";
             isDirty = true;
         }
 
         private void rbDateTimeYYYYMMDD_Click(object sender, EventArgs e)
         {
             this.richInfo.Text = "配置数据文件、公告文件的目录格式为YYYY-MM-DD(如：2016-03-01)";
-            MISAREN.DCOM.Configuration.ConfigInfoXML.GetInstance().DateTimeFormatShortDate = "yyyy-MM-dd";
+            dateTimeFormatShortDate = "yyyy-MM-dd";
             isDirty = true;
         }
 
         private void rbDateTimeYYYYMMDD2_Click(object sender, EventArgs e)
         {
             this.richInfo.Text = "配置数据文件、公告文件的目录格式为YYYYMMD(如：20160301)";
-            MISAREN.DCOM.Configuration.ConfigInfoXML.GetInstance().DateTimeFormatShortDate = "yyyyMMdd";
+            dateTimeFormatShortDate = "yyyyMMdd";
             isDirty = true;
         }
 

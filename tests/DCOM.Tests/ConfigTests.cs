@@ -138,9 +138,80 @@ namespace DCOM.Tests
             Assert.Equal("分组目录不存在，请重新选择分组目录", dialog.CheckInput("01", free + "x", "1"));
             Assert.Equal("00分组名重复，请输入一个不同的分组名。", dialog.CheckInput("00", free, "1"));
             Assert.Equal(used + "分组目录重复，请重新选择一个不同的分组目录。", dialog.CheckInput("01", used, "1"));
+            Assert.Equal(used + "/分组目录重复，请重新选择一个不同的分组目录。", dialog.CheckInput("01", used + "/", "1"));
             Assert.Equal("请选择流水号首位", dialog.CheckInput("01", free, null));
             Assert.Null(dialog.CheckInput("01", free, "1"));
             Assert.DoesNotContain("0", EtyLSNumPrefix.GetNonSelectedLSValue(dialog.SelectedLSNum));
+        }
+
+        [Fact]
+        public void OneFolderWrittenTwoWaysIsRefusedForASecondGroup()
+        {
+            frmManageConfig dialog = open(Gateway.Form);
+            try
+            {
+                DCOMFlexGrid grid = Ui.Field<DCOMFlexGrid>(dialog, "c1fgInstGroup");
+                string sameFolder = Ui.Run(() => (string)grid[1, 1]) + "/";
+                EtyInstGroupInfo group = new EtyInstGroupInfo { GroupName = "01", GroupPath = tempDir(), Description = "", DBF = "IST01", LSPrefix = LS_VALUE_TYPE.LS_5 };
+                int row = Ui.Run(() => { Ui.Call(dialog, "addInstGroupToInstTag", group); return grid.Rows.Count - 1; });
+                Ui.MessageBoxTexts.Clear();
+                Ui.Run(() => { grid.StartEditing(row, 1); grid.Editor.Text = sameFolder; grid.FinishEditing(true); });
+                Assert.Equal(group.GroupPath, Ui.Run(() => grid[row, 1]));
+                Assert.Equal(new[] { sameFolder + "分组目录重复，请重新选择一个不同的分组目录。" }, Ui.MessageBoxTexts);
+
+                // a group that reaches the grid with such a folder stops OK
+                Ui.Run(() => { grid.Rows[row][1] = sameFolder; Ui.Field<CheckBox>(dialog, "cbAutoBackup").Checked ^= true; });
+                Ui.MessageBoxTexts.Clear();
+                Ui.Run(() => Ui.Call(dialog, "btnOk_Click", null, EventArgs.Empty));
+                Assert.Equal(new[] { "01分组与00分组的分组目录重复，请重新选择一个不同的分组目录。" }, Ui.MessageBoxTexts);
+                Assert.True(Ui.Run(() => dialog.Visible), "closed");
+            }
+            finally
+            {
+                close(dialog);
+            }
+        }
+
+        [Fact]
+        public void LaterControlsKeepTheDirtyFlagAndAddingAGroupAppliesNoSetting()
+        {
+            string ekeyFile = Path.Combine(ConfigInfoXML.GetInstance().UserConfigDir, ISTUserCfg.EKEY_CFG_FILE_NAME);
+            Directory.CreateDirectory(Path.GetDirectoryName(ekeyFile));
+            File.WriteAllText(ekeyFile, "unchanged");
+            frmManageConfig dialog = open(Gateway.Form);
+            try
+            {
+                string folder = tempDir();
+                Ui.Run(() =>
+                {
+                    // a folder typed by hand into the auto-upload box
+                    Ui.Call(dialog, "txtAutoUploadFileDir_Enter", null, EventArgs.Empty);
+                    Ui.Field<TextBox>(dialog, "txtAutoUploadFileDir").Text = folder;
+                    Ui.Call(dialog, "txtAutoUploadFileDir_Validated", null, EventArgs.Empty);
+                });
+                Assert.True(Ui.Field<bool>(dialog, "isDirty"), "typed folder");
+                Ui.Run(() =>
+                {
+                    CheckBox backup = Ui.Field<CheckBox>(dialog, "cbAutoBackup");
+                    backup.Checked ^= true;
+                    backup.Checked ^= true;
+                    Ui.Call(dialog, "SpeedSettingsValidated", Ui.Field<TextBox>(dialog, "txtRecvSpeed"), EventArgs.Empty);
+                });
+                Assert.True(Ui.Field<bool>(dialog, "isDirty"), "cleared by a control left as loaded");
+
+                Ui.Answer<frmAddInstGroup>(f => f.Close());
+                Ui.Run(() =>
+                {
+                    Ui.Field<CheckBox>(dialog, "cbUserEKey").Checked ^= true;
+                    Ui.Call(dialog, "btNewGroup_Click", null, EventArgs.Empty);
+                });
+                Assert.Equal("unchanged", File.ReadAllText(ekeyFile));
+            }
+            finally
+            {
+                close(dialog);
+                File.Delete(ekeyFile);
+            }
         }
 
         [Fact]
@@ -192,8 +263,7 @@ namespace DCOM.Tests
                 {
                     Ui.Field<CheckBox>(dialog, "cbUserEKey").Checked = true;
                     Ui.Call(dialog, "addXMLUserToXMLUserTag", new EtyXMLSTRMUIUser { UserName = "XMLUSER2", Description = "新用户", Password = "pw" });
-                    // each control recomputes the dirty flag from itself alone, and the rate boxes
-                    // validate again when the dialog closes
+                    // the rate boxes validate again when the dialog closes
                     foreach (string name in new[] { "txtSendSpeed", "txtRecvSpeed" })
                     {
                         TextBox rate = Ui.Field<TextBox>(dialog, name);
