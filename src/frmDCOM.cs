@@ -54,6 +54,7 @@ namespace MISAREN.DCOM
         private string strServiceTime = "未从服务器取到开闭市时间！";
         private bool AutoScrollInfo = true; //自动滚屏，显示正在传送的文件信息
         private object LogObject = new object();
+        private object ServiceTimeObject = new object(); //开闭市信息的同步对象
         //-------------------------------------------------------------
         //-------------------- 在线升级模块 ---------------------------
         //-------------------------------------------------------------
@@ -314,8 +315,9 @@ namespace MISAREN.DCOM
                 MessageBox.Show("初始化DCOM窗体失败，原因:" + ex.Message + ",位置:" + ex.StackTrace + "(" + ex.GetType().ToString() + "类型异常)",
                     "系统错误", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 logger.PublishMsg(LogLevel.Error, true, "初始化DCOM窗体失败，原因:" + ex.Message + ",位置:" + ex.StackTrace + "(" + ex.GetType().ToString() + "类型异常)");
+                // An exception is shown and logged, and the form is not run.
+                return -1;
             }
-            // An exception is shown and logged, but the method still returns 0.
             return 0;
         }
 
@@ -995,10 +997,9 @@ namespace MISAREN.DCOM
         {
             try
             {
-                // This lock is on the current strServiceTime object. handleOnServiceTimeUpdateFunc
-                // assigns a new string inside its own lock, so the two locks may use different
-                // objects.
-                lock (this.strServiceTime) 
+                // handleOnServiceTimeUpdateFunc builds the text under the same lock, so the
+                // marquee never reads a half-built text.
+                lock (this.ServiceTimeObject)
                 {
                     // 检查和删除失去连接的用户
                     int _connNum = checkOnlineUser();
@@ -1193,16 +1194,12 @@ namespace MISAREN.DCOM
                             }
                             // 更新界面文件任务文件显示颜色
                             if ((null != _row.Style) && _row.Style.Name.Equals("Transfering")){
-                                // The "Transfering" highlight is cleared when any currently
-                                // transferring task differs from this row's task.
-                                // setFileTranTaskInfoBar sets the style again for the task it
-                                // displays.
-                                foreach (ClientFileTask _one in _transTasks)
+                                // The "Transfering" highlight is cleared once this row's task is
+                                // no longer transferring. setFileTranTaskInfoBar sets the style
+                                // again for the task it displays.
+                                if (!_transTasks.Contains(_fileTask))
                                 {
-                                    if (_fileTask != _one)
-                                    {
-                                        _row.Style = null;
-                                    }
+                                    _row.Style = null;
                                 }
                             }
                         }
@@ -1940,7 +1937,7 @@ namespace MISAREN.DCOM
         /// </summary>
         protected void handleOnServiceTimeUpdateFunc()
         {
-            lock (this.strServiceTime)
+            lock (this.ServiceTimeObject)
             {
                 // The text is cleared only when new service times exist. With an empty table the
                 // previous text stays, including the initial "not fetched" message.
@@ -1985,12 +1982,12 @@ namespace MISAREN.DCOM
                     {
                         string _openTime;
                         string _closeTime;
-                        _openTime = _serviceTime.OpenTime.ToString();
-                        _closeTime = _serviceTime.CloseTime.ToString();
+                        _openTime = _serviceTime.OpenTime.ToString("00000");
+                        _closeTime = _serviceTime.CloseTime.ToString("00000");
                         // Turn the numeric time into text by inserting colons from the right, then
                         // drop the seconds. For example, 93000 gives "9:3000", then "9:30:00",
-                        // then "9:30", and 153000 gives "15:30". The value needs at least four
-                        // digits for these Insert positions.
+                        // then "9:30", and 153000 gives "15:30". Times before one o'clock are
+                        // padded to five digits, so midnight (0) gives "0:00".
                         _openTime = _openTime.Insert(_openTime.Length - 4, ":");
                         _openTime = _openTime.Insert(_openTime.Length - 2, ":");
                         _closeTime = _closeTime.Insert(_closeTime.Length - 4, ":");

@@ -134,10 +134,10 @@ namespace MISAREN.DCOM.Business
         private void serializeRealMessage(string _fileName, ref FileStream _tarFileStream, ref StreamWriter _tarStreamWriter, ref List<string> _localBuf, string _msg)
         {
             // First message for this log. The file is opened lazily, so a log that never receives
-            // a message is never created.
+            // a message is never created. Lines of an earlier run stay, and new ones follow them.
             if (_tarFileStream == null)
             {
-                _tarFileStream = new FileStream(_fileName, FileMode.OpenOrCreate, FileAccess.Write);
+                _tarFileStream = new FileStream(_fileName, FileMode.Append, FileAccess.Write);
                 _tarStreamWriter = new StreamWriter(_tarFileStream);
                 _localBuf.Add(_msg);
                 _tarStreamWriter.WriteLine(_msg);
