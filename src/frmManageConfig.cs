@@ -520,7 +520,7 @@ namespace MISAREN.DCOM
                 // Trimming slashes and then taking the directory of a dummy file gives a canonical
                 // folder with no trailing separator. For example, "D:\inst\" becomes "D:\inst" +
                 // "\xx.xx", and GetDirectoryName returns "D:\inst".
-                groupInfo.GroupPath = System.IO.Path.GetDirectoryName((instGroupInfoRows[row][LVITEM_COL_INSTGROUPPATH_IDX] as string).Trim(new char[] { '\\', '/' }) + @"\xx.xx");
+                groupInfo.GroupPath = groupPathOf(instGroupInfoRows[row][LVITEM_COL_INSTGROUPPATH_IDX] as string);
                 groupInfo.Description = instGroupInfoRows[row][LVITEM_COL_INSTGROUPDESC_IDX] as string;
                 groupInfo.DBF = instGroupInfoRows[row][LVITEM_COL_INSTDBF_IDX] as string;
                 groupInfo.LSPrefix = EtyLSNumPrefix.ConvertStringToLSValue(instGroupInfoRows[row][LVITEM_COL_INSTFJYLSBS_IDX] as string);
