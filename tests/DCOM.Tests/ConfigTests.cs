@@ -16,7 +16,7 @@ using Xunit;
 
 namespace DCOM.Tests
 {
-    /// <summary>Issue #3: the parameter configuration dialog.</summary>
+    /// <summary>The parameter configuration dialog.</summary>
     public class ConfigTests
     {
         private static frmManageConfig open(frmDCOM _parent)

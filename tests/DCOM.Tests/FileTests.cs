@@ -15,7 +15,7 @@ using Xunit;
 
 namespace DCOM.Tests
 {
-    /// <summary>Issue #5: the files the server hands out.</summary>
+    /// <summary>The files the server hands out.</summary>
     public class FileTests
     {
         private static ClientFileTask task(string _name)

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace DCOM.Tests
 {
-    /// <summary>Issue #7: fund-transfer instructions in the groups' DBF files.</summary>
+    /// <summary>Fund-transfer instructions in the groups' DBF files.</summary>
     public class InstructionTests
     {
         private static DbfRecord sx(string _lsh, string _text)

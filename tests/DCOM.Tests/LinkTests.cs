@@ -13,7 +13,7 @@ using Xunit;
 
 namespace DCOM.Tests
 {
-    /// <summary>Issue #4: log in to and out of the ISCP server, and the link's state.</summary>
+    /// <summary>Log in to and out of the ISCP server, and the link's state.</summary>
     public class LinkTests
     {
         public static void Login(frmDCOM _form, IscpStandIn _server, string _user = "user1", string _password = "pw1")

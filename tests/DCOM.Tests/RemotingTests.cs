@@ -13,7 +13,7 @@ using Xunit;
 
 namespace DCOM.Tests
 {
-    /// <summary>Issue #9: the remoting server for the IST terminals.</summary>
+    /// <summary>The remoting server for the IST terminals.</summary>
     public class RemotingTests
     {
         private static RemotingServer terminal()

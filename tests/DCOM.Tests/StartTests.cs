@@ -10,7 +10,7 @@ using Xunit;
 
 namespace DCOM.Tests
 {
-    /// <summary>Issue #2: start, main window, 重新登录, closing, 查看日志.</summary>
+    /// <summary>Start, main window, 重新登录, closing, 查看日志.</summary>
     public class StartTests
     {
         [Fact]

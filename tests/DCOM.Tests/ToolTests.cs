@@ -13,7 +13,7 @@ using Xunit;
 
 namespace DCOM.Tests
 {
-    /// <summary>Issue #11: lock, audit log, about, help, monitor server and the hidden forms.</summary>
+    /// <summary>Lock, audit log, about, help, monitor server and the hidden forms.</summary>
     public class ToolTests
     {
         [Fact]

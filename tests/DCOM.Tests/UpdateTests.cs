@@ -8,7 +8,7 @@ using Xunit;
 
 namespace DCOM.Tests
 {
-    /// <summary>Issue #10: online update and the server's system-update notice.</summary>
+    /// <summary>Online update and the server's system-update notice.</summary>
     public class UpdateTests
     {
         /// <summary>An update folder with a manifest and one new file, named in OnlineUpdate.cfg of _programDir.</summary>

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace DCOM.Tests
 {
-    /// <summary>Issue #6: 上传配置 and 下载配置 (USERCONFIG.ZIP).</summary>
+    /// <summary>上传配置 and 下载配置 (USERCONFIG.ZIP).</summary>
     public class UserConfigTests
     {
         /// <summary>The file's text, or null while it is missing or being written.</summary>

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace DCOM.Tests
 {
-    /// <summary>Issue #8: the XML stream server.</summary>
+    /// <summary>The XML stream server.</summary>
     public class XmlStreamTests
     {
         private sealed class XmlUser : IDisposable
