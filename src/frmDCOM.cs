@@ -45,7 +45,7 @@ namespace MISAREN.DCOM
         private object lockObj = new object(); //建立同步对象
         private System.Windows.Forms.Timer updateTimer;
         int dispTranTaskIndex = 0;              //正在传输文件任务索引号
-        private DateTime dispTansTaskLastTime = DateTime.Now; //上次切换显示传输任务的时间
+        private DateTime dispTransTaskLastTime = DateTime.Now; //上次切换显示传输任务的时间
         bool StartedClose = false; //已经开始了关闭过程
         XmlDocument dom = new XmlDocument();
         public Account accountManager = new Account();
@@ -293,7 +293,7 @@ namespace MISAREN.DCOM
                 // stores errorReason. That reason is then shown and the splash screen is closed.
                 if (!InitOK)
                 {
-                    exptionSplashScreenForm();
+                    exceptionSplashScreenForm();
                     return -1;
                 }
                 // The splash screen closes before the local login dialog, so the dialog is not
@@ -466,7 +466,7 @@ namespace MISAREN.DCOM
         /// 在错误情况下退出
         /// </summary>
         /// <returns>错误代码</returns>
-        private int exptionSplashScreenForm()
+        private int exceptionSplashScreenForm()
         {
             // 关闭界面功能
             frmSplashScreen.SplashForm.Visible = false;            
@@ -639,7 +639,7 @@ namespace MISAREN.DCOM
             {
                 ManageInstTran _oInstTran = ManageInstTran.GetInstance();
                 List<string> _groups = this.config.Get_MyGroupConfigValue();
-                string _cmdanme;
+                string _cmdName;
 
                 // 更新实现开户指令、非交易业务、资金交收业务的统计
                 for (int i = 1; i < c1fgInstGroup.Rows.Count; i++)
@@ -647,8 +647,8 @@ namespace MISAREN.DCOM
                     Row _rowInst = c1fgInstGroup.Rows[i];
                     // Level-0 title rows are matched by their column-0 text. All other rows are
                     // told apart by the Node.Key tag set when the tree was built.
-                    _cmdanme = _rowInst[0] as string;
-                    switch (_cmdanme){
+                    _cmdName = _rowInst[0] as string;
+                    switch (_cmdName){
                         case "资金划拨":
                             // Without "IST" in the configured groups, the fund-transfer rows show
                             // "未开通" and blank counts instead of numbers.
@@ -1036,14 +1036,14 @@ namespace MISAREN.DCOM
                 List<ClientFileTask> _clientFileTasks = FileTaskManager.GetInstance().TransferingTasks;
 
                 // 每次执行UI刷新时取一个传输任务
-                TimeSpan timedelta = DateTime.Now - this.dispTansTaskLastTime;
+                TimeSpan timedelta = DateTime.Now - this.dispTransTaskLastTime;
                 try
                 {
                     // The displayed transfer task moves on only after DisplayTransTaskInterval
                     // seconds. Math.Abs also lets a clock set backwards trigger the switch.
                     if (Math.Abs(timedelta.TotalSeconds) > this.config.DisplayTransTaskInterval)
                     {
-                        this.dispTansTaskLastTime = DateTime.Now;
+                        this.dispTransTaskLastTime = DateTime.Now;
                         // The index advances one task per interval and wraps to 0 once it reaches
                         // the list count. It can briefly equal Count, and that case is handled
                         // below by falling back to task 0.
@@ -1664,7 +1664,7 @@ namespace MISAREN.DCOM
             frmManageConfig _frmConfig = new frmManageConfig(accountManager,ctlDCOM.GetInstance().CtlInterface,this);
             DialogResult _result = _frmConfig.ShowDialog();
             CGlobalDefine.strChmIndex = "参数配置";
-            if (this.forceQuitSyste) this.Close();
+            if (this.forceQuitSystem) this.Close();
         }
 
         /// <summary>
@@ -2934,7 +2934,7 @@ namespace MISAREN.DCOM
             logger.PublishMsg(LogLevel.Debug, "用户退出D-COM通信网关系统");
         }
 
-        private bool forceQuitSyste = false;
+        private bool forceQuitSystem = false;
         /// <summary>
         /// 是否强制退出
         /// </summary>
@@ -2942,11 +2942,11 @@ namespace MISAREN.DCOM
         {
             set
             {
-                this.forceQuitSyste = value;
+                this.forceQuitSystem = value;
             }
             get
             {
-                return this.forceQuitSyste;
+                return this.forceQuitSystem;
             }
         }
 
@@ -2956,7 +2956,7 @@ namespace MISAREN.DCOM
         private void frmDCOM_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
         {
             // 退出程序询问
-            if (this.forceQuitSyste || DialogResult.OK == MessageBox.Show(
+            if (this.forceQuitSystem || DialogResult.OK == MessageBox.Show(
                 "确定要退出程序吗？（提示：程序退出时需进行一些关闭工作，请耐心等候！）", 
                 "退出程序", MessageBoxButtons.OKCancel))          
             {
@@ -3008,9 +3008,9 @@ namespace MISAREN.DCOM
             if (GlobalBuffer.GetInstance().CommStatus == MISAREN.DCOM.Entity.COMMSTATUS.Connected)
             {
                 String _strTipInfo = "您确定现在要打包上传终端配置文件USERCONFIG.ZIP吗？\n（说明：只打包上传终端配置，不包含网关配置）";
-                string _strCation = "上传配置确认！";
+                string _strCaption = "上传配置确认！";
                 MessageBoxButtons _messButton = MessageBoxButtons.YesNo;
-                DialogResult _dr = MessageBox.Show(this, _strTipInfo, _strCation, _messButton, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
+                DialogResult _dr = MessageBox.Show(this, _strTipInfo, _strCaption, _messButton, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
 
                 if (_dr == System.Windows.Forms.DialogResult.Yes)
                 {
@@ -3060,9 +3060,9 @@ namespace MISAREN.DCOM
                     try
                     {
                         String _strTipInfo = "您确定现在要下载终端配置文件USERCONFIG.ZIP吗？\n（说明：USERCONFIG.ZIP只包含终端配置，不包含网关配置）";
-                        string _strCation = "下传配置确认！"; 
+                        string _strCaption = "下传配置确认！"; 
                         MessageBoxButtons _messButton = MessageBoxButtons.YesNo;
-                        DialogResult _dr = MessageBox.Show(this, _strTipInfo, _strCation, _messButton, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
+                        DialogResult _dr = MessageBox.Show(this, _strTipInfo, _strCaption, _messButton, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
 
                         if (_dr == System.Windows.Forms.DialogResult.Yes)
                         {

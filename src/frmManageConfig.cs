@@ -1268,16 +1268,16 @@ namespace MISAREN.DCOM
 
         private void c1fgAnnounce_AfterEdit(object sender, C1.Win.C1FlexGrid.RowColEventArgs e)
         {
-            string anonouceDir = this.c1fgAnnounce.Rows[e.Row][e.Col].ToString().Trim();
-            if (false == System.IO.Directory.Exists(anonouceDir))
+            string announceDir = this.c1fgAnnounce.Rows[e.Row][e.Col].ToString().Trim();
+            if (false == System.IO.Directory.Exists(announceDir))
             {
                 this.c1fgAnnounce.Rows[e.Row][e.Col] = oldAnnoFileDir;
-                anonouceDir = oldAnnoFileDir;
+                announceDir = oldAnnoFileDir;
                 MessageBox.Show("公告文件目录不存在，请重新选择公告文件目录", "公告文件目录错误",
                                  MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
 
-            if (string.Compare(oldAnnoFileDir, anonouceDir) != 0)
+            if (string.Compare(oldAnnoFileDir, announceDir) != 0)
             {
                 isDirty = true;
             }

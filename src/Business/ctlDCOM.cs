@@ -373,7 +373,7 @@ namespace MISAREN.DCOM.Business
                 // Must run first. The services initialized below use the interfaces set here.
                 SetInteractiveInterface();
 
-                setIntialTime();
+                setInitialTime();
 
                 // Starts in the closed-session, logged-out state, so the icon shows no link until
                 // a login succeeds.
@@ -503,7 +503,7 @@ namespace MISAREN.DCOM.Business
         /// All last-activity timestamps start at the same moment, so interval checks measure from
         /// start-up.
         /// </summary>
-        private void setIntialTime()
+        private void setInitialTime()
         {
             DateTime currentTime = DateTime.Now;
 
