@@ -547,7 +547,7 @@ namespace MISAREN.DCOM.Business
             ctlInterface.GetAnnounceFileBaseDirEvent += new CTLInterface.GetAnnounceFileBaseDirDgt(dispatchGetAnnounceFileDirMsg);
             ctlInterface.GetAutoDnldMDTypeFileEvent += new CTLInterface.GetAutoDnlMDTypeFileDgt(dispatchGetAutoDnldMDTypeFileMsg);
 
-            ctlInterface.SetAutoDnldMDTypeFileEvent += new CTLInterface.SetAutoDnldMDTypeFileDgt(dispatchSetAutoDnlMDTypeFileMsg);
+            ctlInterface.SetAutoDnldMDTypeFileEvent += new CTLInterface.SetAutoDnldMDTypeFileDgt(dispatchSetAutoDnldMDTypeFileMsg);
             ctlInterface.SetInstGroupInfoEvent += new CTLInterface.SetInstGroupInfoDgt(dispatchSetInstGroupInfoMsg);
             ctlInterface.SetStoreFileDateCountEvent += new CTLInterface.SetStoreFileDateCountDgt(dispatchSetStoreFileDateCountMsg);
             ctlInterface.SetBizFileBaseDirEvent += new CTLInterface.SetBizFileBaseDirDgt(dispatchSetBizFileDirMsg);
@@ -562,8 +562,8 @@ namespace MISAREN.DCOM.Business
 
             ctlInterface.GetAutoBackupEvent += new CTLInterface.GetAutoBackupDgt(dispatchGetAutoBackupMsg);
             ctlInterface.SetAutoBackupEvent += new CTLInterface.SetAutoBackupDgt(dispatchSetAutoBackupMsg);
-            ctlInterface.GetUseEKeyEvent += new CTLInterface.GetUseEKeyDgt(dispatchGetUseEKeyEvent);
-            ctlInterface.SetUseEKeyEvent += new CTLInterface.SetUseEKeyDgt(dispatchSetUseEKeyEvent);
+            ctlInterface.GetUseEKeyEvent += new CTLInterface.GetUseEKeyDgt(dispatchGetUseEKeyMsg);
+            ctlInterface.SetUseEKeyEvent += new CTLInterface.SetUseEKeyDgt(dispatchSetUseEKeyMsg);
 
             ctlInterface.GetServerAddressEvent += new CTLInterface.GetServerAddressDgt(dispatchGetServerAddressMsg);
             ctlInterface.GetRecvRateEvent += new CTLInterface.GetRecvRateDgt(dispatchGetRecvRateMsg);
@@ -578,7 +578,7 @@ namespace MISAREN.DCOM.Business
             ctlInterface.DownloadAuthListFileOKEvent += new CTLInterface.DownloadAuthListFileOKDgt(onDownloadAuthListFileOK);
             ctlInterface.DownloadConfigFileOKEvent += new CTLInterface.DownloadConfigFileOKDgt(onDownloadConfigFileOK);
 
-            ctlInterface.GetIsLogXMLDataEvent += new CTLInterface.GetIsLogXMLDataDgt(DispatchGetIsLogXMLDataMsg);
+            ctlInterface.GetIsLogXMLDataEvent += new CTLInterface.GetIsLogXMLDataDgt(dispatchGetIsLogXMLDataMsg);
 
             ctlInterface.GetXMLStrmUIUserEvent += new CTLInterface.GetXMLStrmUIUserDgt(ctlInterface_GetXMLStrmUIUserEvent);
             ctlInterface.SetXMLStrmUIUserInfoEvent += new CTLInterface.SetXMLStrmUIUserInfoDgt(ctlInterface_SetXMLStrmUIUserInfoEvent);
@@ -646,7 +646,7 @@ namespace MISAREN.DCOM.Business
             }
         }
 
-        private bool DispatchGetIsLogXMLDataMsg()
+        private bool dispatchGetIsLogXMLDataMsg()
         {
             return config.IsLogXMLData;
         }
@@ -702,13 +702,13 @@ namespace MISAREN.DCOM.Business
         /// <summary>
         /// Always reports success. Only the value is stored; nothing is saved here.
         /// </summary>
-        private bool dispatchSetUseEKeyEvent(bool _useEKey)
+        private bool dispatchSetUseEKeyMsg(bool _useEKey)
         {
             config.UseEKey = _useEKey;
             return true;
         }
 
-        private bool dispatchGetUseEKeyEvent()
+        private bool dispatchGetUseEKeyMsg()
         {
             return config.UseEKey;
         }
@@ -741,7 +741,7 @@ namespace MISAREN.DCOM.Business
         /// Setters in this group return 0 and only change the in-memory configuration. A SaveConfig
         /// request writes it to storage.
         /// </summary>
-        private int dispatchSetAutoDnlMDTypeFileMsg(bool _autoDnldMDTypeFile)
+        private int dispatchSetAutoDnldMDTypeFileMsg(bool _autoDnldMDTypeFile)
         {
             config.AutoDnldMDTypeFile = _autoDnldMDTypeFile;
             return 0;
