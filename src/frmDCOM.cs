@@ -1282,7 +1282,7 @@ namespace MISAREN.DCOM
                 foreach (ClientFileTask _clientTask in FileTaskManager.GetInstance().FinishTargetFile)
                 {
                     // The name comparison ignores case.
-                    if (_clientTask.CFTInfo.FileName.Equals("AuthList.dat", System.StringComparison.OrdinalIgnoreCase))
+                    if (_clientTask.CFTInfo.FileName.Equals(FileTaskManager.AUTHLIST_FILE_NAME, System.StringComparison.OrdinalIgnoreCase))
                     {
                         _removeClientTask.Add(_clientTask);
                     }
@@ -1714,7 +1714,7 @@ namespace MISAREN.DCOM
                     ClientFileTask ClientFileTask = this.c1fgFileTask.Rows[idx].Node.Key as ClientFileTask;
                     // The start item gets a different label for the user configuration package,
                     // and its own label back for every other file.
-                    if (ClientFileTask.CFTInfo.FileName == "USERCONFIG.ZIP" )
+                    if (ClientFileTask.CFTInfo.FileName == FileTaskManager.USERCONFIG_FILE_NAME )
                     {
                         this.itemStart.Text = "开始传输并同步配置";
                     }

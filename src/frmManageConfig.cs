@@ -53,7 +53,7 @@ namespace MISAREN.DCOM
         {
             // Column 2, the prefix column, is edited through the hidden combo box that BeforeEdit
             // fills.
-            c1fgInstGroup.SetColEditor(this.cbFJYLSNum, 2);
+            c1fgInstGroup.SetColEditor(this.cbFJYLSNum, LVITEM_COL_INSTFJYLSBS_IDX);
 
             instGroupInfo = ctlInterface.GetInstFileDires();
 
@@ -78,9 +78,9 @@ namespace MISAREN.DCOM
                 }
                 row = c1fgInstGroup.Rows.Insert(rowIndex);
                 row[LVITEM_COL_INSTGROUPPATH_IDX] = groupInfo.GroupPath;
-                row[4] = groupInfo.Description;
+                row[LVITEM_COL_INSTGROUPDESC_IDX] = groupInfo.Description;
                 row[LVITEM_COL_INSTGROUPNAME_IDX] = groupInfo.GroupName;
-                row[5] = groupInfo.DBF;
+                row[LVITEM_COL_INSTDBF_IDX] = groupInfo.DBF;
                 row[LVITEM_COL_INSTFJYLSBS_IDX] = EtyLSNumPrefix.ConvertLSValueToString(groupInfo.LSPrefix);
                 row[LVITEM_COL_INSTCHECKFJYLSNUM_IDX] = groupInfo.IsCheckInst;
 
@@ -96,10 +96,10 @@ namespace MISAREN.DCOM
                     // 固定第2行、2列样式
                     range = c1fgInstGroup.GetCellRange(rowIndex, LVITEM_COL_INSTGROUPNAME_IDX);
                     range.Style = c1fgInstGroup.Styles["Frozen"];
-                    range = c1fgInstGroup.GetCellRange(rowIndex, 4);
+                    range = c1fgInstGroup.GetCellRange(rowIndex, LVITEM_COL_INSTGROUPDESC_IDX);
                     range.Style = c1fgInstGroup.Styles["Frozen"];
                 }
-                range = c1fgInstGroup.GetCellRange(rowIndex, 5);
+                range = c1fgInstGroup.GetCellRange(rowIndex, LVITEM_COL_INSTDBF_IDX);
                 range.Style = c1fgInstGroup.Styles["Frozen"];
             }
             c1fgInstGroup.Focus();
@@ -496,7 +496,7 @@ namespace MISAREN.DCOM
             c1fgInstGroup.Rows[count][LVITEM_COL_INSTCHECKFJYLSNUM_IDX] = _instGroupValue.IsCheckInst;
 
             c1fgInstGroup.Rows[count].UserData = _instGroupValue;
-            C1.Win.C1FlexGrid.CellRange range = c1fgInstGroup.GetCellRange(count, 5);
+            C1.Win.C1FlexGrid.CellRange range = c1fgInstGroup.GetCellRange(count, LVITEM_COL_INSTDBF_IDX);
             range.Style = c1fgInstGroup.Styles["Frozen"];
             return 0;
         }
@@ -941,7 +941,7 @@ namespace MISAREN.DCOM
 
         private void gridLocal_ValidateEdit(object sender, C1.Win.C1FlexGrid.ValidateEditEventArgs e)
         {
-            if (e.Col != 1)
+            if (e.Col != LVITEM_COL_INSTGROUPPATH_IDX)
             {
                 return;
             }
@@ -950,8 +950,8 @@ namespace MISAREN.DCOM
             switch (e.Row)
             {
                 case 5:
-                    // Rows 5 and 6 of column 1 must name existing folders. Otherwise the edit is
-                    // cancelled and the editor stays open.
+                    // Rows 5 and 6 of the path column must name existing folders. Otherwise the edit
+                    // is cancelled and the editor stays open.
                     if (false == System.IO.Directory.Exists(c1fgInstGroup.Editor.Text))
                     {
                         MessageBox.Show("该目录不存在！");
@@ -1046,8 +1046,7 @@ namespace MISAREN.DCOM
             selectedLSNum.Clear();
             for (int i = 1; i < c1fgInstGroup.Rows.Count; i++)
             {
-                var tempRow = c1fgInstGroup.Rows[i];
-                selectedLSNum.Add(EtyLSNumPrefix.ConvertStringToLSValue(tempRow[2] as string));
+                selectedLSNum.Add(EtyLSNumPrefix.ConvertStringToLSValue(c1fgInstGroup.Rows[i][LVITEM_COL_INSTFJYLSBS_IDX] as string));
             }
 
             return selectedLSNum;
@@ -1144,7 +1143,7 @@ namespace MISAREN.DCOM
                 return;
             }
             // The "00" system group cannot be deleted.
-            if (this.c1fgInstGroup.Rows[selectedRange.r1][0] as string == "00")
+            if (this.c1fgInstGroup.Rows[selectedRange.r1][LVITEM_COL_INSTGROUPNAME_IDX] as string == "00")
             {
                 MessageBox.Show("不能删除系统默认分组", "提示");
                 return;
