@@ -260,8 +260,7 @@ namespace MISAREN.DCOM
         {
             frmSplashScreen.SetStatus("初始化D-COM通信网关... ...");
             IscpLogin.GetInstance().MainWindow = this;
-            int _result = ctlInterface.InitialDCOMSystem();
-            return _result;
+            return ctlInterface.InitialDCOMSystem();
         }
 
         /// <summary>
@@ -1600,7 +1599,7 @@ namespace MISAREN.DCOM
             try
             {
                 frmFileManager _frmFileManager = new frmFileManager();
-                DialogResult _result = _frmFileManager.ShowDialog(this);
+                _frmFileManager.ShowDialog(this);
             }
             catch (System.Exception ee)
             {
@@ -1639,7 +1638,7 @@ namespace MISAREN.DCOM
         private void 更换当前用户ToolStripMenuItem_Click(object sender, EventArgs e)
         {
             frmLocalUserLogin _frmLocalUserLogin = new frmLocalUserLogin(accountManager, uiInterface);
-            DialogResult _result = _frmLocalUserLogin.ShowDialog();
+            _frmLocalUserLogin.ShowDialog();
             CGlobalDefine.strChmIndex = "更换当前用户";
         }
 
@@ -1651,7 +1650,7 @@ namespace MISAREN.DCOM
         private void 查看编辑用户信息ToolStripMenuItem_Click(object sender, EventArgs e)
         {
             frmManageLocalUser _frmManageLocalUser = new frmManageLocalUser(accountManager);
-            DialogResult _result = _frmManageLocalUser.ShowDialog();
+            _frmManageLocalUser.ShowDialog();
         }
 
         /// <summary>
@@ -1662,7 +1661,7 @@ namespace MISAREN.DCOM
         private void 参数配置ToolStripMenuItem_Click(object sender, EventArgs e)
         {
             frmManageConfig _frmConfig = new frmManageConfig(accountManager,ctlDCOM.GetInstance().CtlInterface,this);
-            DialogResult _result = _frmConfig.ShowDialog();
+            _frmConfig.ShowDialog();
             CGlobalDefine.strChmIndex = "参数配置";
             if (this.forceQuitSystem) this.Close();
         }
@@ -1676,7 +1675,7 @@ namespace MISAREN.DCOM
         {
             CGlobalDefine.strChmIndex = "关于";
             frmAbout _frmAbout = new frmAbout(MISAREN.DCOM.Business.ctlDCOM.GetInstance());
-            DialogResult _result = _frmAbout.ShowDialog();
+            _frmAbout.ShowDialog();
         }
 
         /// <summary>

@@ -277,8 +277,7 @@ namespace MISAREN.DCOM
         private void gridServer_BeforeEdit(object sender, C1.Win.C1FlexGrid.RowColEventArgs e)
         {
 
-            int row = e.Row;
-            if (row == 2)
+            if (e.Row == 2)
             {
                 // Row 2 of the server grid offers the mode choice. All other rows use plain text
                 // editing.
@@ -318,8 +317,7 @@ namespace MISAREN.DCOM
 
         private void gridLocal_BeforeEdit(object sender, C1.Win.C1FlexGrid.RowColEventArgs e)
         {
-            int row = e.Row;
-            switch (row)
+            switch (e.Row)
             {
                 case 2:
                     c1fgInstGroup.Cols[e.Col].ComboList = "...";
@@ -1043,7 +1041,6 @@ namespace MISAREN.DCOM
         private List<LS_VALUE_TYPE> GetSelectedLSNum()
         {
             List<LS_VALUE_TYPE> selectedLSNum = new List<LS_VALUE_TYPE>();
-            selectedLSNum.Clear();
             for (int i = 1; i < c1fgInstGroup.Rows.Count; i++)
             {
                 selectedLSNum.Add(EtyLSNumPrefix.ConvertStringToLSValue(c1fgInstGroup.Rows[i][LVITEM_COL_INSTFJYLSBS_IDX] as string));
@@ -1315,7 +1312,7 @@ namespace MISAREN.DCOM
             ipDialog.ShowDialog();
             if (ipDialog.Action)
             {
-                this.lbIPAddress.Items.Add((object)ipDialog.IPAddress);
+                this.lbIPAddress.Items.Add(ipDialog.IPAddress);
                 // The newly added address is selected.
                 this.lbIPAddress.SelectedIndex = this.lbIPAddress.Items.Count - 1;
                 this.isDirty = true;
@@ -1332,7 +1329,7 @@ namespace MISAREN.DCOM
                             MessageBoxButtons.OK, MessageBoxIcon.Stop);
                 return;
             }
-            this.lbIPAddress.Items.Remove((object)this.lbIPAddress.SelectedItem);
+            this.lbIPAddress.Items.Remove(this.lbIPAddress.SelectedItem);
             // Selection resets to the first entry so that a later removal always has a selected
             // item.
             this.lbIPAddress.SelectedIndex = 0;

@@ -241,8 +241,6 @@ namespace MISAREN.DCOM.Business
         /// </summary>
         private void createWorkerThread()
         {
-            TypeInfo typeInfo = new TypeInfo();
-
             if (false == hasCreateWorker)
             {
                 ManagConfig.GetInstance().CheckFileTypeConfigInfo(ConfigInfoXML.GetInstance());
@@ -432,7 +430,7 @@ namespace MISAREN.DCOM.Business
 
         /// <summary>
         /// Hands the control and UI interfaces to every service that calls back into the
-        /// controller. uiInterface must be set before this runs; it is cast to IWorkerEvt.
+        /// controller. uiInterface must be set before this runs.
         /// </summary>
         public void SetInteractiveInterface()
         {
@@ -440,7 +438,7 @@ namespace MISAREN.DCOM.Business
             FileTaskManager.GetInstance().CtlInterface = ctlInterface;
 
             //服务端文件任务管理器与用户界面交互接口
-            FileTaskManager.GetInstance().UIInterface = (IWorkerEvt)uiInterface;
+            FileTaskManager.GetInstance().UIInterface = uiInterface;
 
             //设置实例数据表管理类中的控制类接口
             ManageInstTran.GetInstance().CtlInterface = ctlInterface;
@@ -461,7 +459,7 @@ namespace MISAREN.DCOM.Business
             ISTUserCfg.CtlInterface = ctlInterface;
 
             //设置通信网关Remoting通道服务类中的用户界面类接口
-            RemotingServer.WorkerEvt = (IWorkerEvt)uiInterface;
+            RemotingServer.WorkerEvt = uiInterface;
 
             // Uses +=, so each call of this method adds another handler and every log line is then
             // written once more.
@@ -725,16 +723,11 @@ namespace MISAREN.DCOM.Business
         }
 
         /// <summary>
-        /// The out dictionary comes straight from FileTaskManager. The initial UNKNOWN value is
-        /// always replaced.
+        /// The out dictionary and the result come straight from FileTaskManager.
         /// </summary>
         private RSERV_ERR_TYPE dispatchGetBizFileListMsg(DateTime _date, out Dictionary<string, ISCPFileInfo> _fileInfo)
         {
-            RSERV_ERR_TYPE iresult = RSERV_ERR_TYPE.REMOTING_SERVER_ERR_UNKNOWN;
-
-            iresult = FileTaskManager.GetInstance().GetBizFileList(_date, out _fileInfo);
-
-            return iresult;
+            return FileTaskManager.GetInstance().GetBizFileList(_date, out _fileInfo);
         }
 
         /// <summary>
@@ -831,9 +824,7 @@ namespace MISAREN.DCOM.Business
 
         private RSERV_ERR_TYPE dispatchDownloadManualDnldTypeFileMsg(int _fileID)
         {
-            RSERV_ERR_TYPE iresult = FileTaskManager.GetInstance().DownloadManualDnldTypeFile(_fileID);
-
-            return iresult;
+            return FileTaskManager.GetInstance().DownloadManualDnldTypeFile(_fileID);
         }
 
         /// <summary>
@@ -852,9 +843,7 @@ namespace MISAREN.DCOM.Business
 
         private RSERV_ERR_TYPE dispatchSnapshotFileStatusInfoMsg(out Dictionary<int, ISCPFileInfo> _fileStatusInfos)
         {
-            RSERV_ERR_TYPE iresult = FileTaskManager.GetInstance().SnapshotFileStatusInfo(out _fileStatusInfos);
-
-            return iresult;
+            return FileTaskManager.GetInstance().SnapshotFileStatusInfo(out _fileStatusInfos);
         }
 
         private void onServiceTimeUpdate()
@@ -864,11 +853,7 @@ namespace MISAREN.DCOM.Business
 
         private int dispatchGetFileTransPercentMsg(int _fileID)
         {
-            int iresult = 0;
-
-            iresult = FileTaskManager.GetInstance().GetFileTransPercent(_fileID);
-
-            return iresult;
+            return FileTaskManager.GetInstance().GetFileTransPercent(_fileID);
         }
 
         /// <summary>
