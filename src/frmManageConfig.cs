@@ -515,10 +515,7 @@ namespace MISAREN.DCOM
             {
                 EtyInstGroupInfo groupInfo = new EtyInstGroupInfo();
                 groupInfo.GroupName = instGroupInfoRows[row][LVITEM_COL_INSTGROUPNAME_IDX] as string;
-                // Trimming slashes and then taking the directory of a dummy file gives a canonical
-                // folder with no trailing separator. For example, "D:\inst\" becomes "D:\inst" +
-                // "\xx.xx", and GetDirectoryName returns "D:\inst".
-                groupInfo.GroupPath = groupPathOf(instGroupInfoRows[row][LVITEM_COL_INSTGROUPPATH_IDX] as string);
+                groupInfo.GroupPath = folderPathOf(instGroupInfoRows[row][LVITEM_COL_INSTGROUPPATH_IDX] as string);
                 groupInfo.Description = instGroupInfoRows[row][LVITEM_COL_INSTGROUPDESC_IDX] as string;
                 groupInfo.DBF = instGroupInfoRows[row][LVITEM_COL_INSTDBF_IDX] as string;
                 groupInfo.LSPrefix = EtyLSNumPrefix.ConvertStringToLSValue(instGroupInfoRows[row][LVITEM_COL_INSTFJYLSBS_IDX] as string);
@@ -531,15 +528,11 @@ namespace MISAREN.DCOM
                 instGroupInfo[groupInfo.GroupPath] = groupInfo;
             }
 
-            bizFileDir = c1fgBizFile.Rows[1][0] as string;
-            bizFileDir = bizFileDir.Trim(new char[] { '\\', '/' });
-            // This uses the same normalisation as the group paths, so "E:\biz\" and "E:\biz" are
-            // stored the same way.
-            bizFileDir = System.IO.Path.GetDirectoryName(bizFileDir + @"\xx.xx");
+            // The data, announce and auto-upload folders are stored in the same form as the group
+            // folders, so "E:\biz\" and "E:\biz" are stored the same way.
+            bizFileDir = folderPathOf(c1fgBizFile.Rows[1][0] as string);
 
-            announceFileDir = c1fgAnnounce.Rows[1][0] as string;
-            announceFileDir = announceFileDir.Trim(new char[] { '\\', '/' });
-            announceFileDir = System.IO.Path.GetDirectoryName(announceFileDir + @"\xx.xx");
+            announceFileDir = folderPathOf(c1fgAnnounce.Rows[1][0] as string);
 
             autoDnldMDTypeFile = cbAutoDnldManualMDTypeFile.Checked;
 
@@ -554,11 +547,7 @@ namespace MISAREN.DCOM
                 storeFileDateCount = (int)nudStoreDate.Value;
             }
 
-            autoUploadFileDir = txtAutoUploadFileDir.Text;
-            autoUploadFileDir = autoUploadFileDir.Trim(new char[] { '\\', '/' });
-            // This is the same trailing-separator normalisation, applied to the auto-upload
-            // folder.
-            autoUploadFileDir = System.IO.Path.GetDirectoryName(autoUploadFileDir + @"\xx.xx");
+            autoUploadFileDir = folderPathOf(txtAutoUploadFileDir.Text);
             autoBackup = cbAutoBackup.Checked;
             userEKey = cbUserEKey.Checked;
 
@@ -694,7 +683,7 @@ namespace MISAREN.DCOM
                 foreach (C1.Win.C1FlexGrid.Row checkRow in this.c1fgInstGroup.Rows)
                 {
                     if (string.Compare(checkRow[LVITEM_COL_INSTGROUPNAME_IDX] as string, row[LVITEM_COL_INSTGROUPNAME_IDX] as string) != 0
-                        && string.Compare(groupPathOf(checkRow[LVITEM_COL_INSTGROUPPATH_IDX] as string), groupPathOf(row[LVITEM_COL_INSTGROUPPATH_IDX] as string)) == 0)
+                        && string.Compare(folderPathOf(checkRow[LVITEM_COL_INSTGROUPPATH_IDX] as string), folderPathOf(row[LVITEM_COL_INSTGROUPPATH_IDX] as string)) == 0)
                     {
                         MessageBox.Show(checkRow[LVITEM_COL_INSTGROUPNAME_IDX] + "分组与"
                         + row[LVITEM_COL_INSTGROUPNAME_IDX] + "分组的分组目录重复，请重新选择一个不同的分组目录。"
@@ -709,9 +698,10 @@ namespace MISAREN.DCOM
         }
 
         /// <summary>
-        /// 分组目录按updateData保存的形式：去掉首尾的分隔符，如"D:\inst\"与"D:\inst"相同。
+        /// 目录按updateData保存的形式：去掉首尾的分隔符，再取虚设文件"\xx.xx"的所在目录，
+        /// 如"D:\inst\"与"D:\inst"都成为"D:\inst"。
         /// </summary>
-        private static string groupPathOf(string _path)
+        private static string folderPathOf(string _path)
         {
             return System.IO.Path.GetDirectoryName(_path.Trim(new char[] { '\\', '/' }) + @"\xx.xx");
         }
@@ -914,7 +904,7 @@ namespace MISAREN.DCOM
                     {
                         if (row.Index != e.Row)
                         {
-                            if (string.Compare(groupPathOf(row[LVITEM_COL_INSTGROUPPATH_IDX] as string), groupPathOf(groupPath)) == 0)
+                            if (string.Compare(folderPathOf(row[LVITEM_COL_INSTGROUPPATH_IDX] as string), folderPathOf(groupPath)) == 0)
                             {
                                 this.c1fgInstGroup.Rows[e.Row][e.Col] = editTemp;//即把单元格的值设置为原来的值,若有的话
 
