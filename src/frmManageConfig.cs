@@ -698,12 +698,12 @@ namespace MISAREN.DCOM
         }
 
         /// <summary>
-        /// 目录按updateData保存的形式：去掉首尾的分隔符，再取虚设文件"\xx.xx"的所在目录，
-        /// 如"D:\inst\"与"D:\inst"都成为"D:\inst"。
+        /// 目录按updateData保存的形式：只去掉末尾的分隔符（开头的分隔符属于绝对路径，保留），
+        /// 再取虚设文件"\xx.xx"的所在目录，如"D:\inst\"与"D:\inst"都成为"D:\inst"，"/data/inst/"成为"/data/inst"。
         /// </summary>
         private static string folderPathOf(string _path)
         {
-            return System.IO.Path.GetDirectoryName(_path.Trim(new char[] { '\\', '/' }) + @"\xx.xx");
+            return System.IO.Path.GetDirectoryName(_path.TrimEnd(new char[] { '\\', '/' }) + @"\xx.xx");
         }
 
         private void btnCancel_Click(object sender, EventArgs e)

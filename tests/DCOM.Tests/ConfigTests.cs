@@ -255,6 +255,7 @@ namespace DCOM.Tests
         {
             string configFile = ConfigInfoXML.GetInstance().ConfigFilePath;
             string shipped = File.ReadAllText(configFile);
+            string absoluteFolder = tempDir();
             frmDCOM parent = Gateway.SecondWindow();
             frmManageConfig dialog = open(parent);
             try
@@ -263,6 +264,7 @@ namespace DCOM.Tests
                 {
                     Ui.Field<CheckBox>(dialog, "cbUserEKey").Checked = true;
                     Ui.Call(dialog, "addXMLUserToXMLUserTag", new EtyXMLSTRMUIUser { UserName = "XMLUSER2", Description = "新用户", Password = "pw" });
+                    Ui.Call(dialog, "addInstGroupToInstTag", new EtyInstGroupInfo { GroupName = "01", GroupPath = absoluteFolder + "/", Description = "", DBF = "IST01", LSPrefix = LS_VALUE_TYPE.LS_5 });
                     // the rate boxes validate again when the dialog closes
                     foreach (string name in new[] { "txtSendSpeed", "txtRecvSpeed" })
                     {
@@ -291,6 +293,8 @@ namespace DCOM.Tests
                 Assert.True(ConfigInfoXML.GetInstance().UseEKey);
                 Assert.Equal(5, ConfigInfoXML.GetInstance().SendRate);
                 Assert.Contains(ConfigInfoXML.GetInstance().Get_XMLSTRMUIUserInfo(), u => u.UserName == "XMLUSER2" && u.Password == "pw");
+                // an absolute folder keeps its leading separator and loses the trailing one
+                Assert.Contains(ConfigInfoXML.GetInstance().Get_InstGroupInfoConfigValue().Values, g => g.GroupName == "01" && g.GroupPath == absoluteFolder);
                 Assert.Equal("UseEKey=True", File.ReadAllText(Path.Combine(ConfigInfoXML.GetInstance().UserConfigDir, ISTUserCfg.EKEY_CFG_FILE_NAME)));
             }
             finally
